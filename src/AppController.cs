@@ -238,7 +238,7 @@ public class AppController : MonoBehaviour
 
     public bool IsCurrentSkinRankUnlocked(Eater.Rank rank)
     {
-        return true;
+        return GetCurrentSkin().ranks.IndexOf(rank) <= GetCurrentRankIdx();
     }
 
     public void ForceCurrentSkinVisualRank(Eater.Rank rank)
@@ -306,11 +306,17 @@ public class AppController : MonoBehaviour
 
     public bool CanPurchaseSkin(Eater skin)
     {
-        return true;
+        return GetCurrencies() >= skin.GetPurchaseCost();
     }
 
     public bool PurchaseSkin(Eater skin)
     {
+        if (!CanPurchaseSkin(skin))
+            return false;
+
+        GetSkinData(skin).unlocked = true;
+        WinCurrencies(-(int) skin.GetPurchaseCost());
+        onSkinPurchased.Invoke(skin);
         return true;
     }
 
@@ -375,11 +381,17 @@ public class AppController : MonoBehaviour
 
     public bool CanPurchaseWeapon(WeaponDef weapon)
     {
-        return true;
+        return GetCurrencies() >= weapon.GetPurchaseCost();
     }
 
     public bool PurchaseWeapon(WeaponDef weapon)
     {
+        if (!CanPurchaseWeapon(weapon))
+            return false;
+
+        GetWeaponSavedData(weapon).unlocked = true;
+        WinCurrencies(-(int) weapon.GetPurchaseCost());
+        onWeaponPurchased.Invoke(weapon);
         return true;
     }
 
@@ -398,7 +410,7 @@ public class AppController : MonoBehaviour
 
         public bool RankUp()
         {
-            return true;
+            return newRankIdx > prevRankIdx;
         }
     }
 
@@ -474,12 +486,13 @@ public class AppController : MonoBehaviour
 
     public bool IsRankMax(Eater eater)
     {
-        return true;
+        // The last rank is the last one of MetaDef, where AddXp stops ranking up.
+        return this.metaDef.GetRank(GetSkinData(eater).lastRank + 1) == null;
     }
 
     public bool IsRankMax()
     {
-        return true;
+        return IsRankMax(GetCurrentSkin());
     }
 
     public void ApplyRankChange()
@@ -556,7 +569,7 @@ public class AppController : MonoBehaviour
 
     public bool CanDoubleCurrency()
     {
-        return true;
+        return !wonCurrencyDoubled && WonCurrency > 0;
     }
 
     public void DoubleCurrency(Action<bool> result)
@@ -598,7 +611,7 @@ public class AppController : MonoBehaviour
 
     public bool CanWinCurrencyWithRV()
     {
-        return true;
+        return GloutonAdsController.Instance.IsRewaredVideoReady();
     }
 
     public void WinCurrencyWithRV(Action<int> result)
@@ -638,7 +651,11 @@ public class AppController : MonoBehaviour
     #region Rating
     public bool ShouldAskRate()
     {
-        return true;
+        int askedLevel = savedDataController.SavedData.rateAskedLevel;
+        if (askedLevel == -2 || GetPlayerLevel() < metaDef.askRateMinLevel)
+            return false;
+
+        return askedLevel == -1 || GetPlayerLevel() >= askedLevel + metaDef.askRateAgainDeltaLevel;
     }
 
     public void RateAsked()

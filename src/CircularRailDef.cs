@@ -1,6 +1,5 @@
 using System;
 using TORVEVIK.UnityToolkit;
-using TORVEVIK.UnityToolkit.AutoCache;
 using TORVEVIK.UnityToolkit.Pooling;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using TORVEVIK.UnityToolkit;
-using TORVEVIK.UnityToolkit.AutoCache;
 using TORVEVIK.UnityToolkit.FSM;
 using TORVEVIK.UnityToolkit.Pooling;
 using TORVEVIK.UnityToolkit.Vibration;

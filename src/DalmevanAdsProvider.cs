@@ -18,7 +18,15 @@ public class DalmevanAdsProvider : IAdsProvider
     }
 
     public override void ShowRewardedAd(AdCallback callback) {
-        // A false result from the rewarded video is reported as Skipped, never as a failure.
-        DalmevanSauce.ShowRewardedVideo(result => callback.Invoke(result ? AdResult.Success : AdResult.Skipped));
+        // A watched video is reported as Finished, the result that pays; a false one as Skipped.
+        DalmevanSauce.ShowRewardedVideo(result => callback.Invoke(result ? AdResult.Finished : AdResult.Skipped));
+    }
+
+    public override void ShowBanner() {
+        DalmevanSauce.ShowBanner();
+    }
+
+    public override void HideBanner() {
+        DalmevanSauce.HideBanner();
     }
 }

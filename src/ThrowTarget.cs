@@ -1,9 +1,6 @@
 using UnityEngine;
-using TORVEVIK.Core;
-using TORVEVIK.Core.ModuleHandling;
-using TORVEVIK.Core.Sound;
 using TORVEVIK.UnityToolkit;
-using TORVEVIK.UnityToolkit.ModuleHandling;
+using Vibration = TORVEVIK.UnityToolkit.Vibration;
 
 /// <summary>
 /// A target that counts projectile hits. Breaking is started by StartBreak and finished by Broken.

@@ -1,9 +1,5 @@
 using UnityEngine;
-using TORVEVIK.Core;
-using TORVEVIK.Core.ModuleHandling;
-using TORVEVIK.Core.Sound;
 using TORVEVIK.UnityToolkit;
-using TORVEVIK.UnityToolkit.Integration;
 using UnityEngine.Events;
 
 /// <summary>

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using TORVEVIK.Core;
-using TORVEVIK.Core.Vfx;
 using TORVEVIK.UnityToolkit;
 using TORVEVIK.UnityToolkit.FSM;
 

@@ -103,7 +103,7 @@ public abstract class UISkinsSubPanel<SkinDefType, SlotType> : UISkinsSubPanelBa
     /// With full set, slots are rebuilt from the current skin list; otherwise only their state is
     /// re-read.
     /// </summary>
-    public override void Refresh(bool full)
+    public override void Refresh(bool full = false)
     {
         if (full)
         {
