@@ -136,6 +136,12 @@ public class GameHost
         {
             return "bad arguments: " + line.Trim();
         }
+        catch (Exception e)
+        {
+            // as in the engine, an exception in a handler is logged and the game goes on
+            Debug.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
+            return "";
+        }
     }
 
     static float Number(string[] args, int i)
@@ -481,18 +487,11 @@ public class GameHost
         Label(f, "Title", "LEVEL COMPLETE");
         var doubleButton = Btn(f, "DoubleCurrencyButton", finish.DoubleCurrency);
         var bestLabel = Label(f, "Best", "NEW BEST!").gameObject;
-        var rank = EaterRank(f, "EaterRank");
+        var rank = EaterRank(f, "EaterRank", finish);
         finish.Set("scoreCounter", Counter(f, "Score", "{0}"), "levelCounter", Counter(f, "Level", "LEVEL {0}"),
             "currencyWonCounter", Counter(f, "CurrencyWon", "+{0} coins"), "currencyDoubleBtn", doubleButton.gameObject,
             "currencyMultCounter", Counter(doubleButton.transform, "CurrencyMult", "x{0}"), "best", bestLabel,
             "eaterRank", rank, "uiRate", rate);
-        // the screen's own rank widgets are those of its UIEaterRank
-        foreach (var name in new[] { "rankNum:rankBefore", "xpBefore", "xpAfter", "xpMask", "rankThumb", "rankNextThumb", "rankMax", "xpDelay", "applyRankUpDelay", "lenghtUp" })
-        {
-            var names = name.Split(':');
-            var from = typeof(UIEaterRank).GetField(names[0], BindingFlags.Instance | BindingFlags.NonPublic);
-            finish.Set(names[names.Length - 1], from.GetValue(rank));
-        }
         Btn(f, "FinishContinueButton", finish.Continue);
 
         // skins
@@ -671,20 +670,33 @@ public class GameHost
         return button;
     }
 
-    UIEaterRank EaterRank(Transform parent, string name)
+    /// <summary>
+    /// Rank and XP widgets with their UIEaterRank; the finish screen's own rank fields (which its
+    /// never-started routines would drive) get the same widgets.
+    /// </summary>
+    UIEaterRank EaterRank(Transform parent, string name, UIFinish finish = null)
     {
         var go = Ui(name, parent);
         var t = go.transform;
-        var thumb = Ui("RankThumb", t).AddComponent<Image>();
-        var nextThumb = Ui("RankNextThumb", t).AddComponent<Image>();
-        return go.AddComponent<UIEaterRank>().Set("rankNum", Counter(t, "RankNum", "RANK {0}"),
+        var fields = new object[]
+        {
+            "rankNum", Counter(t, "RankNum", "RANK {0}"),
             "xpBefore", Gauge(t, "XpBefore").GetComponent<UIIncrementableGauge>(),
             "xpAfter", Gauge(t, "XpAfter").GetComponent<UIIncrementableGauge>(),
             "xpMask", Gauge(t, "XpMask").GetComponent<UIIncrementableGauge>(),
-            "rankThumb", thumb, "rankNextThumb", nextThumb,
+            "rankThumb", Ui("RankThumb", t).AddComponent<Image>(),
+            "rankNextThumb", Ui("RankNextThumb", t).AddComponent<Image>(),
             "rankMax", Label(t, "RankMax", "MAX RANK").gameObject,
             "xpDelay", 0.3f, "applyRankUpDelay", 0.8f,
-            "lenghtUp", Label(t, "LenghtUp", "LONGER TONGUE!").gameObject);
+            "lenghtUp", Label(t, "LenghtUp", "LONGER TONGUE!").gameObject,
+        };
+        var rank = go.AddComponent<UIEaterRank>().Set(fields);
+        if (finish != null)
+        {
+            fields[0] = "rankBefore";
+            finish.Set(fields);
+        }
+        return rank;
     }
 
     /// <summary>A skins sub-panel: its slot list, apply and purchase buttons (wired by the panel) and tick.</summary>

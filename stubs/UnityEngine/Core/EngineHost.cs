@@ -269,7 +269,7 @@ namespace UnityEngine
         /// </summary>
         internal static void CallMessage(Object target, string name, object arg = null)
         {
-            MethodInfo m = FindMethod(target.GetType(), name);
+            MethodInfo m = FindMethod(target.GetType(), name, arg != null);
             if (m == null) return;
             object[] args = m.GetParameters().Length == 1 ? new[] { arg } : null;
             try
@@ -283,20 +283,21 @@ namespace UnityEngine
             }
         }
 
-        private static MethodInfo FindMethod(Type type, string name)
+        /// <summary>The most derived level declaring the name wins; there, the overload taking the argument (or none) is preferred.</summary>
+        private static MethodInfo FindMethod(Type type, string name, bool withArg)
         {
             lock (methodCache)
             {
-                if (methodCache.TryGetValue((type, name), out MethodInfo cached)) return cached;
+                if (methodCache.TryGetValue((type, name + (withArg ? "/1" : "/0")), out MethodInfo cached)) return cached;
                 MethodInfo found = null;
                 for (Type t = type; found == null && t != null && t != typeof(Object); t = t.BaseType)
                     foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (m.Name == name && m.GetParameters().Length <= 1 && !m.ContainsGenericParameters)
-                        {
-                            found = m;
-                            if (m.GetParameters().Length == 1) break;
-                        }
-                return methodCache[(type, name)] = found;
+                    {
+                        int n = m.GetParameters().Length;
+                        if (m.Name != name || n > 1 || m.ContainsGenericParameters) continue;
+                        if (found == null || n == (withArg ? 1 : 0)) found = m;
+                    }
+                return methodCache[(type, name + (withArg ? "/1" : "/0"))] = found;
             }
         }
 

@@ -110,7 +110,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Unity conventions: left-handed, Euler angles applied Z, then X, then Y.</summary>
+    /// <summary>The engine's conventions: left-handed, Euler angles applied Z, then X, then Y.</summary>
     [Serializable]
     public struct Quaternion
     {
