@@ -7,8 +7,9 @@ public static class Program
 {
     public static int Main(string[] args)
     {
-        // where PlayerPrefs are kept: --prefs PATH, else PLAYERPREFS_PATH, else player.prefs here
-        string prefs = Environment.GetEnvironmentVariable("PLAYERPREFS_PATH");
+        // where PlayerPrefs are kept: --prefs PATH, else the engine's default (PLAYERPREFS_PATH, else
+        // playerprefs.json here)
+        string prefs = null;
         for (var i = 0; i < args.Length; i++)
         {
             if (args[i] == "--prefs" && i + 1 < args.Length)
@@ -24,8 +25,6 @@ public static class Program
                 return 2;
             }
         }
-        if (string.IsNullOrEmpty(prefs))
-            prefs = "player.prefs";
 
         var host = GameHost.Start(prefs);
         string line;
