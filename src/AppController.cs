@@ -306,7 +306,7 @@ public class AppController : MonoBehaviour
 
     public bool CanPurchaseSkin(Eater skin)
     {
-        return GetCurrencies() >= skin.GetPurchaseCost();
+        return !GetSkinData(skin).unlocked && GetCurrencies() >= skin.GetPurchaseCost();
     }
 
     public bool PurchaseSkin(Eater skin)
@@ -381,7 +381,7 @@ public class AppController : MonoBehaviour
 
     public bool CanPurchaseWeapon(WeaponDef weapon)
     {
-        return GetCurrencies() >= weapon.GetPurchaseCost();
+        return !GetWeaponSavedData(weapon).unlocked && GetCurrencies() >= weapon.GetPurchaseCost();
     }
 
     public bool PurchaseWeapon(WeaponDef weapon)

@@ -302,6 +302,8 @@ public class UISkins : UIMenu
 
     private IEnumerator SnapRoutine(float target)
     {
+        // Yields once first, so a snap of zero length cannot end before snapRoutine is assigned.
+        yield return null;
         var pos = skinsContainer.transform.localPosition;
         // Exact comparison ends because MoveTowards lands on the target exactly.
         while (pos.x != target)
