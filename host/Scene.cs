@@ -379,6 +379,9 @@ public class GameHost
         var water = Make.Obj("Water", ambianceGo.transform, 0f, -2f, 0f);
         water.AddComponent<Renderer>();
         water.AddComponent<AmbianceSpecialColor>().Set("id", "ground");
+        var dust = Make.Obj("Dust", ambianceGo.transform, 0f, 3f, 20f);
+        dust.AddComponent<ParticleSystem>();
+        dust.AddComponent<AmbiantParticleColor>().Set("id", "ground");
         ambianceGo.AddComponent<AmbianceController>().Set("ambiancesDef", Defs.Ambiances, "dirLight", sun.AddComponent<Light>(),
             "skyMatRef", Defs.Mat("M_Sky", "_SkyColor1", "_SkyColor2", "_SkyColor3", "_Middle"), "app", App);
 

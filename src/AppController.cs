@@ -300,6 +300,7 @@ public class AppController : MonoBehaviour
         // The current skin is stored by asset name, so renaming a skin asset loses the selection
         // and triggers the default fallback.
         savedDataController.SavedData.currentSkin = skin.name;
+        savedDataController.SaveData();
         coreGame.SetEaterPrefab(skin);
         onSkinChanged.Invoke();
     }
@@ -375,6 +376,7 @@ public class AppController : MonoBehaviour
     {
         WeaponsSavedData weaponSaveData = GetWeaponSavedData(weapon);
         savedDataController.SavedData.currentWeapon = weapon.name;
+        savedDataController.SaveData();
         coreGame.SetWeapon(weapon);
         onWeaponChanged.Invoke();
     }
@@ -504,6 +506,7 @@ public class AppController : MonoBehaviour
             skinData.lastRank = this.pendingRankChange.newRankIdx;
             // A rank change resets the visual forced rank to the new real rank.
             skinData.forcedRank = skinData.lastRank;
+            savedDataController.SaveData();
 
             ApplyRank();
             onRankChange.Invoke(skinData.lastRank);
@@ -668,6 +671,7 @@ public class AppController : MonoBehaviour
     {
         // -2 marks rating as accepted, different from the default -1 for never asked.
         savedDataController.SavedData.rateAskedLevel = -2;
+        savedDataController.SaveData();
     }
     #endregion
 

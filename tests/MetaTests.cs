@@ -1,0 +1,367 @@
+using System.Collections.Generic;
+using System.Linq;
+using AppodealAds.Unity.Api;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The meta game through the host's scene: skins, weapons and colours shops, ranks, rating, currency.
+/// </summary>
+public class MetaTests
+{
+    /// <summary>What the screen shows at that path, null when nothing shows there.</summary>
+    static string Shown(GameHost host, string path)
+    {
+        var line = host.Screen().Split('\n').FirstOrDefault(l => l.StartsWith(path + ": "));
+        return line?.Substring(path.Length + 2);
+    }
+
+    /// <summary>Drags the skins carousel one skin to the right and lets it snap.</summary>
+    static void DragCarousel(GameHost host, int fromX = 540, int toX = 40)
+    {
+        host.Run("touch " + fromX + " 960");
+        host.Wait(0.1f);
+        host.Run("move " + toX + " 960");
+        host.Wait(0.1f);
+        host.Run("release");
+        host.Wait(1f);
+    }
+
+    /// <summary>Plays a level of that many zones to its end; watch keeps every screen on the way.</summary>
+    static void PlayLevel(GameHost host, List<string> watch = null, int zones = 4)
+    {
+        host.Run("press PlayButton");
+        host.Wait(0.5f);
+        for (var i = 0; i <= zones; i++)
+        {
+            host.Run("touch 540 900");
+            host.Wait(i < zones ? 0.8f : 1.3f);
+            host.Run("release");
+            for (var f = 0; f < (i < zones ? 22 : 40); f++)
+            {
+                host.Wait(0.1f);
+                watch?.Add(host.Screen());
+            }
+        }
+    }
+
+    /// <summary>Clicks the index-th slot of a skins sub-panel, as the player taps it.</summary>
+    static void PressSlot<TSlot>(GameHost host, string panel, int index) where TSlot : UISkinSlotBase
+    {
+        host.Find(panel).GetComponentsInChildren<TSlot>()[index].GetComponent<Button>().onClick.Invoke();
+        host.Wait(0.1f);
+    }
+
+    const string Charac = "UI/Skins/CharacPanel/", Weapon = "UI/Skins/WeaponPanel/", Colors = "UI/Skins/ColorPanel/",
+        Rank = "UI/Finish/EaterRank/";
+
+    [Fact]
+    public void SkinsShop_ShowsCohortPrice_BuysOnlyWithEnough_AppliesAndKeepsForNextRun()
+    {
+        var host = TestScene.Start();
+        var gourmet = host.Defs.Meta.skins[1];
+        var purchased = new List<Eater>();
+        host.App.onSkinPurchased.AddListener(purchased.Add);
+
+        host.Run("type CohortInput A");
+        host.Run("press SkinsButton");
+        host.Wait(0.5f);
+        Assert.Equal("EQUIPPED", Shown(host, Charac + "SelectedTick"));
+        DragCarousel(host);
+        Assert.Equal("500", Shown(host, Charac + "CharacPurchaseButton/Cost"));
+        Assert.Null(Shown(host, Charac + "SelectedTick"));
+
+        // too little currency: nothing spent, still locked
+        host.Run("press CharacPurchaseButton");
+        host.Wait(0.2f);
+        Assert.Equal(0, host.App.GetCurrencies());
+        Assert.False(host.App.GetSkinData(gourmet).unlocked);
+        Assert.Empty(purchased);
+
+        // the other cohort has the alternate price
+        host.Run("press SkinsCloseButton");
+        host.Run("type CohortInput B");
+        host.Run("press SkinsButton");
+        host.Wait(0.5f);
+        DragCarousel(host);
+        Assert.Equal("300", Shown(host, Charac + "CharacPurchaseButton/Cost"));
+
+        host.Run("press DebugRichButton");
+        host.Run("press CharacPurchaseButton");
+        host.Wait(1f);
+        Assert.Equal(100000 - 300, host.App.GetCurrencies());
+        Assert.Equal("99700", Shown(host, "UI/Hud/Currency"));
+        Assert.Equal(new[] { gourmet }, purchased);
+        Assert.Equal(gourmet, host.App.GetCurrentSkin());
+        Assert.Equal("EQUIPPED", Shown(host, Charac + "SelectedTick"));
+        Assert.Null(Shown(host, Charac + "CharacPurchaseButton/Cost"));
+
+        // an owned skin is not bought again
+        host.Run("press CharacPurchaseButton");
+        Assert.Equal(99700, host.App.GetCurrencies());
+        Assert.Single(purchased);
+
+        // back to the first skin, applied; then the bought one applied again
+        DragCarousel(host, 40, 540);
+        Assert.Null(Shown(host, Charac + "SelectedTick"));
+        host.Run("press CharacApplyButton");
+        Assert.Equal(host.Defs.Meta.skins[0], host.App.GetCurrentSkin());
+        Assert.Equal("EQUIPPED", Shown(host, Charac + "SelectedTick"));
+        DragCarousel(host);
+        host.Run("press CharacApplyButton");
+        Assert.Equal(gourmet, host.App.GetCurrentSkin());
+
+        host.Run("press SkinsCloseButton");
+        Assert.Equal("LEVEL 1", Shown(host, "UI/MainMenu/Level"));
+        host.Run("press PlayButton");
+        host.Wait(0.5f);
+        Assert.Equal("Gourmet(Clone)", host.Core.CurrentEater.name);
+
+        // the purchase outlives the program
+        host = TestScene.Restart();
+        Assert.True(host.App.GetSkinData(host.Defs.Meta.skins[1]).unlocked);
+        Assert.Equal(99700, host.App.GetCurrencies());
+    }
+
+    [Fact]
+    public void Weapons_BuysOnlyWithEnough_EquipsForTheNextRunsTongue_ListsNoDebugWeapon()
+    {
+        var host = TestScene.Start();
+        var fork = host.Defs.Meta.weapons[1];
+        var purchased = new List<WeaponDef>();
+        host.App.onWeaponPurchased.AddListener(purchased.Add);
+        // a debug-only weapon gets no slot
+        fork.debugOnly = true;
+        host.Run("press SkinsButton");
+        host.Run("press WeaponsTabButton");
+        host.Wait(0.2f);
+        Assert.Single(host.Find("WeaponPanel").GetComponentsInChildren<UIWeaponSlot>());
+        host.Run("press SkinsCloseButton");
+        fork.debugOnly = false;
+        host.Run("press SkinsButton");
+        host.Run("press WeaponsTabButton");
+        host.Wait(0.2f);
+        Assert.Equal(2, host.Find("WeaponPanel").GetComponentsInChildren<UIWeaponSlot>().Length);
+        Assert.Equal("EQUIPPED", Shown(host, Weapon + "SelectedTick"));
+        PressSlot<UIWeaponSlot>(host, "WeaponPanel", 1);
+        Assert.Equal("250", Shown(host, Weapon + "WeaponPurchaseButton/Cost"));
+        Assert.Null(Shown(host, Weapon + "SelectedTick"));
+
+        host.Run("press WeaponPurchaseButton");
+        host.Run("press WeaponApplyButton");
+        Assert.Equal(0, host.App.GetCurrencies());
+        Assert.False(host.App.GetWeaponSavedData(fork).unlocked);
+        Assert.Empty(purchased);
+
+        host.Run("press DebugRichButton");
+        host.Run("press WeaponPurchaseButton");
+        host.Wait(0.2f);
+        Assert.Equal(100000 - 250, host.App.GetCurrencies());
+        Assert.Equal(new[] { fork }, purchased);
+        Assert.Equal("EQUIPPED", Shown(host, Weapon + "SelectedTick"));
+        Assert.Null(Shown(host, Weapon + "WeaponPurchaseButton/Cost"));
+        Assert.Contains("\"Weapon_Fork\",\"unlocked\":true", PlayerPrefs.GetString("SavedData"));
+        host.Run("press WeaponPurchaseButton");
+        Assert.Single(purchased);
+
+        // the first weapon applied, then the bought one again
+        PressSlot<UIWeaponSlot>(host, "WeaponPanel", 0);
+        host.Run("press WeaponApplyButton");
+        Assert.Equal(host.Defs.Meta.weapons[0], host.App.GetCurrentWeapon());
+        PressSlot<UIWeaponSlot>(host, "WeaponPanel", 1);
+        host.Run("press WeaponApplyButton");
+        Assert.Equal(99750, host.App.GetCurrencies());
+
+        host.Run("press SkinsCloseButton");
+        host.Run("press PlayButton");
+        host.Wait(0.5f);
+        Assert.Equal("Fork(Clone)", host.Core.CurrentEater.tongue.GetComponentInChildren<TongueObject>(true)?.name);
+
+    }
+
+    [Fact]
+    public void Colours_ListCurrentSkinRanks_ReachedOnesApply_HigherShowGaugeAndCannot()
+    {
+        var host = TestScene.Start();
+        host.Run("press SkinsButton");
+        host.Run("press ColorsTabButton");
+        host.Wait(0.2f);
+        var slots = host.Find("ColorPanel").GetComponentsInChildren<UIColorSlot>();
+        Assert.Equal(host.App.GetCurrentSkin().ranks, slots.Select(s => s.skinDef));
+
+        PressSlot<UIColorSlot>(host, "ColorPanel", 2);
+        Assert.Equal("RANK 1/3", Shown(host, Colors + "RankGauge/RankTxt"));
+        Assert.Equal("33%", Shown(host, Colors + "RankGauge/Gauge"));
+        Assert.Null(Shown(host, Colors + "SelectedTick"));
+        Assert.False(host.Find("ColorApplyButton").activeSelf);
+        host.Run("press ColorApplyButton");
+        Assert.Equal(0, host.App.GetCurrentSkinForcedRankIdx());
+
+        host.Run("press DebugNextRankButton");
+        PressSlot<UIColorSlot>(host, "ColorPanel", 2);
+        Assert.Equal("RANK 2/3", Shown(host, Colors + "RankGauge/RankTxt"));
+        Assert.Equal("67%", Shown(host, Colors + "RankGauge/Gauge"));
+        PressSlot<UIColorSlot>(host, "ColorPanel", 1);
+        Assert.Null(Shown(host, Colors + "RankGauge/RankTxt"));
+        Assert.True(host.Find("ColorApplyButton").activeInHierarchy);
+        host.Run("press ColorApplyButton");
+        Assert.Equal(1, host.App.GetCurrentSkinForcedRankIdx());
+        Assert.Equal("EQUIPPED", Shown(host, Colors + "SelectedTick"));
+        Assert.Contains("\"lastRank\":1,\"forcedRank\":1", PlayerPrefs.GetString("SavedData"));
+
+        // a lower reached rank applies too; the real rank stays
+        PressSlot<UIColorSlot>(host, "ColorPanel", 0);
+        host.Run("press ColorApplyButton");
+        Assert.Equal(0, host.App.GetCurrentSkinForcedRankIdx());
+        Assert.Equal(1, host.App.GetCurrentRankIdx());
+    }
+
+    [Fact]
+    public void Ranks_FinishAddsXp_AnimatesBar_AppliesRankUpWithLongerTongueAndMaxMark()
+    {
+        var host = TestScene.Start();
+        host.Run("press DebugNextRankButton");
+        var screens = new List<string>();
+        PlayLevel(host, screens);
+
+        var stats = host.Core.CurrentLevelStats;
+        var xp = 100 + 60 + 10 * stats.perfectsZoneCount + 5 * stats.nearMissCount;
+        var data = host.App.GetCurrentSkinData();
+        Assert.Equal(2, data.lastRank);
+        Assert.Equal(xp - 150, data.totalXp);
+        Assert.Equal(2, data.forcedRank);
+
+        // the bar first fills on the old rank, then shows the new rank's part
+        var bar = screens.Where(sc => sc.Contains("UI/Finish/Title")).Select(sc => sc.Split('\n')
+            .FirstOrDefault(l => l.StartsWith("UI/Finish/EaterRank/XpAfter: "))).ToList();
+        Assert.Contains("UI/Finish/EaterRank/XpAfter: 100%", bar);
+        Assert.Equal(Mathf.RoundToInt((xp - 150) * 100f / 200f) + "%", Shown(host, Rank + "XpAfter"));
+        Assert.Equal("LONGER TONGUE!", Shown(host, Rank + "LenghtUp"));
+        Assert.Equal("MAX RANK", Shown(host, Rank + "RankMax"));
+        Assert.Null(Shown(host, Rank + "RankNum"));
+
+        // the rank up outlives the program
+        host = TestScene.Restart();
+        Assert.Equal(2, host.App.GetCurrentRankIdx());
+        Assert.Equal(xp - 150, host.App.GetCurrentSkinData().totalXp);
+    }
+
+    [Fact]
+    public void Currency_HudFollowsWithPopups_FinishDoublesOnceThroughRewardedAd()
+    {
+        var host = TestScene.Start();
+        host.Run("press DebugRichButton");
+        host.Wait(1f);
+        Assert.Equal("100000", Shown(host, "UI/Hud/Currency"));
+        host.Run("press DebugPoorButton");
+        host.Wait(1f);
+        Assert.Equal("0", Shown(host, "UI/Hud/Currency"));
+
+        var screens = new List<string>();
+        PlayLevel(host, screens);
+        var won = host.App.WonCurrency;
+        Assert.True(won > 0);
+        Assert.Contains(screens, sc => sc.Contains("UI/Hud/SpawnCont/PopCurrency(Clone): +"));
+        Assert.Equal(won, host.App.GetCurrencies());
+        Assert.Equal(won.ToString(), Shown(host, "UI/Hud/Currency"));
+        Assert.Equal("+" + won + " coins", Shown(host, "UI/Finish/CurrencyWon"));
+        Assert.Equal("x3", Shown(host, "UI/Finish/DoubleCurrencyButton/CurrencyMult"));
+        // one rank up at most from the first rank: no max mark, no longer tongue
+        Assert.Null(Shown(host, Rank + "RankMax"));
+        Assert.Null(Shown(host, Rank + "LenghtUp"));
+        Assert.NotNull(Shown(host, Rank + "RankNum"));
+
+        // an ad that fails pays nothing and leaves the button
+        Appodeal.FailNext = VidCoinAndroid.FailNext = true;
+        host.Run("press DoubleCurrencyButton");
+        host.Wait(0.5f);
+        Assert.Equal(won, host.App.GetCurrencies());
+        Assert.NotNull(Shown(host, "UI/Finish/DoubleCurrencyButton/CurrencyMult"));
+        Appodeal.FailNext = VidCoinAndroid.FailNext = false;
+
+        var shown = Appodeal.Shown.Count;
+        host.Run("press DoubleCurrencyButton");
+        host.Wait(1f);
+        Assert.Equal(Appodeal.REWARDED_VIDEO, Appodeal.Shown.Skip(shown).Single());
+        Assert.Equal(3 * won, host.App.GetCurrencies());
+        Assert.Equal((3 * won).ToString(), Shown(host, "UI/Hud/Currency"));
+        Assert.Equal("+" + 3 * won + " coins", Shown(host, "UI/Finish/CurrencyWon"));
+        Assert.Null(Shown(host, "UI/Finish/DoubleCurrencyButton/CurrencyMult"));
+
+        host.Run("press FinishContinueButton");
+        host.Wait(1f);
+        Assert.Equal((3 * won).ToString(), Shown(host, "UI/Hud/Currency"));
+        Assert.Equal(3 * won, TestScene.Restart().App.GetCurrencies());
+    }
+
+    [Fact]
+    public void CurrencyShop_WinsWithRewardedAd_ButtonOnlyWhenAdReady()
+    {
+        var host = TestScene.Start();
+        host.Run("press ShopButton");
+        Assert.Equal("+50", Shown(host, "UI/Shop/WinCurrencyButton/CurrencyToWin"));
+        host.Run("press WinCurrencyButton");
+        host.Wait(0.2f);
+        Assert.Equal(50, host.App.GetCurrencies());
+        Assert.Null(Shown(host, "UI/Shop/Title"));
+        Assert.Contains("UI/Hud/SpawnCont/PopCurrency(Clone): +50 coin", host.Screen());
+        host.Wait(1f);
+        Assert.Equal("50", Shown(host, "UI/Hud/Currency"));
+
+        Appodeal.NoFill = VidCoinAndroid.NoFill = true;
+        host.Run("press ShopButton");
+        Assert.Equal("SHOP", Shown(host, "UI/Shop/Title"));
+        Assert.Null(Shown(host, "UI/Shop/WinCurrencyButton/CurrencyToWin"));
+    }
+
+    [Fact]
+    public void Rating_AskedAfterFinishFromMinLevel_RateOpensStore_NeverAgain()
+    {
+        var host = TestScene.Start();
+        host.Run("press DebugNextLevelButton");
+        PlayLevel(host, zones: 5);
+        Assert.Equal(2, host.App.GetPlayerLevel());
+        host.Run("press FinishContinueButton");
+        host.Wait(0.2f);
+        Assert.Equal("ENJOYING GLOUTON? RATE US!", Shown(host, "UI/Rate/Title"));
+        Assert.Contains("\"rateAskedLevel\":2", PlayerPrefs.GetString("SavedData"));
+
+        var logs = new List<string>();
+        Debug.Logged += logs.Add;
+        host.Run("press RateButton");
+        host.Wait(0.2f);
+        Debug.Logged -= logs.Add;
+        Assert.Contains("OpenURL market://details?id=com.torvevik.glouton", logs);
+        Assert.Null(Shown(host, "UI/Rate/Title"));
+        Assert.Equal("LEVEL 3", Shown(host, "UI/MainMenu/Level"));
+
+        // the store page takes the player away: the answer must outlive the program
+        host = TestScene.Restart();
+        for (var i = 0; i < 4; i++)
+            host.Run("press DebugNextLevelButton");
+        Assert.False(host.App.ShouldAskRate());
+    }
+
+    [Fact]
+    public void Rating_NoDefersPromptByDeltaLevels()
+    {
+        var host = TestScene.Start();
+        var rate = host.Find<UIRate>("Rate");
+        var answers = new List<bool>();
+        var asked = new List<int>();
+        for (var level = 0; level <= 5; level++)
+        {
+            rate.ShowIfNeeded(answers.Add);
+            if (Shown(host, "UI/Rate/Title") != null)
+            {
+                asked.Add(level);
+                host.Run("press RateNoButton");
+                Assert.Null(Shown(host, "UI/Rate/Title"));
+            }
+            host.Run("press DebugNextLevelButton");
+        }
+        Assert.Equal(new[] { 2, 5 }, asked);
+        Assert.Equal(Enumerable.Repeat(false, 6), answers);
+    }
+}
