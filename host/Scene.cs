@@ -73,6 +73,7 @@ public class GameHost
         Tongue.forceVisualDef = null;
         Tongue.DebugForceHidden = false;
         Eater.debugTongue = null;
+        TORVEVIK.UnityToolkit.Vibration.VibrationManager.Enabled = true;
         VidCoin.OnCampaignsUpdate.Clear();
         VidCoin.OnViewWillAppear.Clear();
         VidCoin.OnViewDidDisappear.Clear();

@@ -32,7 +32,7 @@ public class Tongue: MonoBehaviour
     public NearMiss nearMiss;
 
     /// <summary>
-    /// When set, this overrides the weaponDef at Awake for every tongue.
+    /// When set, this overrides the weaponDef at Awake and at Setup for every tongue.
     /// </summary>
     public static WeaponDef forceVisualDef;
 
@@ -99,6 +99,7 @@ public class Tongue: MonoBehaviour
     //----------------------------------------------------------------------------------------------------------------
     public void Setup(TongueDef def, WeaponDef weaponDef)
     {
+        if(forceVisualDef != null) { weaponDef = forceVisualDef; }
         this.def = def;
         this.weaponDef = weaponDef;
 

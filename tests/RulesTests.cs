@@ -10,9 +10,10 @@ public class RulesTests
 {
     static SavedData Saved(GameHost host) { return host.App.savedDataController.SavedData; }
 
-    static string Line(GameHost host, string path)
+    static string Shown(GameHost host, string path)
     {
-        return host.Screen().Split('\n').FirstOrDefault(l => l.StartsWith(path + ": "));
+        var line = host.Screen().Split('\n').FirstOrDefault(l => l.StartsWith("UI/" + path + ": "));
+        return line?.Substring(path.Length + 5);
     }
 
     [Fact]
@@ -25,8 +26,8 @@ public class RulesTests
         host = TestScene.Restart();
         Assert.Equal(100000, host.App.GetCurrencies());
         Assert.Equal(1, host.App.GetPlayerLevel());
-        Assert.Equal("UI/Hud/Currency: 100000", Line(host, "UI/Hud/Currency"));
-        Assert.Equal("UI/MainMenu/Level: LEVEL 2", Line(host, "UI/MainMenu/Level"));
+        Assert.Equal("100000", Shown(host, "Hud/Currency"));
+        Assert.Equal("LEVEL 2", Shown(host, "MainMenu/Level"));
 
         // a reward after the reload adds to the loaded count, under the same key
         host.Run("press DebugRichButton");
@@ -68,7 +69,7 @@ public class RulesTests
         // the same first shot scores the same: no listener of the last run is left or doubled
         host.Shot();
         Assert.Equal(firstShotScore, host.Core.Score);
-        Assert.Equal("UI/CoreGame/Score: " + firstShotScore, Line(host, "UI/CoreGame/Score"));
+        Assert.Equal(firstShotScore.ToString(), Shown(host, "CoreGame/Score"));
     }
 
     [Fact]
@@ -77,13 +78,13 @@ public class RulesTests
         var host = TestScene.Start();
         host.Run("press DebugRichButton");
         host.Wait(1f / 60f);
-        var shown = long.Parse(Line(host, "UI/Hud/Currency").Split(' ').Last());
+        var shown = long.Parse(Shown(host, "Hud/Currency"));
         Assert.InRange(shown, 1, 99999);
         host.Wait(0.1f);
-        var later = long.Parse(Line(host, "UI/Hud/Currency").Split(' ').Last());
+        var later = long.Parse(Shown(host, "Hud/Currency"));
         Assert.InRange(later, shown + 1, 99999);
         host.Wait(0.5f);
-        Assert.Equal("UI/Hud/Currency: 100000", Line(host, "UI/Hud/Currency"));
+        Assert.Equal("100000", Shown(host, "Hud/Currency"));
     }
 
     [Fact]

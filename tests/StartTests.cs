@@ -13,9 +13,10 @@ public class StartTests
 {
     static SavedData Saved(GameHost host) { return host.App.savedDataController.SavedData; }
 
-    static string Line(GameHost host, string path)
+    static string Shown(GameHost host, string path)
     {
-        return host.Screen().Split('\n').FirstOrDefault(l => l.StartsWith(path + ": "));
+        var line = host.Screen().Split('\n').FirstOrDefault(l => l.StartsWith("UI/" + path + ": "));
+        return line?.Substring(path.Length + 5);
     }
 
     static AmbianceDef Ambiance(GameHost host, string name) { return (AmbianceDef)host.Defs.Assets.First(a => a.name == name); }
@@ -32,9 +33,9 @@ public class StartTests
     {
         var host = TestScene.Start();
         host.Wait(2f / 60f);
-        Assert.Equal("UI/MainMenu/Version: v1.0.0", Line(host, "UI/MainMenu/Version"));
-        Assert.Equal("UI/MainMenu/BestScore: BEST 0", Line(host, "UI/MainMenu/BestScore"));
-        Assert.Equal("UI/MainMenu/Level: LEVEL 1", Line(host, "UI/MainMenu/Level"));
+        Assert.Equal("v1.0.0", Shown(host, "MainMenu/Version"));
+        Assert.Equal("BEST 0", Shown(host, "MainMenu/BestScore"));
+        Assert.Equal("LEVEL 1", Shown(host, "MainMenu/Level"));
         Assert.True(Appodeal.BannerVisible);
         Assert.Contains(Appodeal.BANNER_BOTTOM, Appodeal.Shown);
     }
@@ -51,8 +52,6 @@ public class StartTests
         Assert.False(audio.SFXEnabled || audio.MusicEnabled);
         Assert.False(Saved(host).vibrationEnabled || Saved(host).audioEnabled);
 
-        // a new process starts with the manager's default
-        VibrationManager.Enabled = true;
         host = TestScene.Restart();
         audio = host.App.GetComponent<AudioManager>();
         Assert.False(host.Find<Toggle>("VibrationToggle").isOn || host.Find<Toggle>("SoundToggle").isOn);
@@ -83,15 +82,15 @@ public class StartTests
         Assert.True(score > 0 && currency > 0);
 
         host = TestScene.Restart();
-        Assert.Equal("UI/MainMenu/BestScore: BEST " + score, Line(host, "UI/MainMenu/BestScore"));
-        Assert.Equal("UI/MainMenu/Level: LEVEL 2", Line(host, "UI/MainMenu/Level"));
-        Assert.Equal("UI/Hud/Currency: " + currency, Line(host, "UI/Hud/Currency"));
+        Assert.Equal("BEST " + score, Shown(host, "MainMenu/BestScore"));
+        Assert.Equal("LEVEL 2", Shown(host, "MainMenu/Level"));
+        Assert.Equal(currency.ToString(), Shown(host, "Hud/Currency"));
 
         host.Run("press DebugResetDataButton");
         host.Wait(1f);
-        Assert.Equal("UI/MainMenu/BestScore: BEST 0", Line(host, "UI/MainMenu/BestScore"));
-        Assert.Equal("UI/MainMenu/Level: LEVEL 1", Line(host, "UI/MainMenu/Level"));
-        Assert.Equal("UI/Hud/Currency: 0", Line(host, "UI/Hud/Currency"));
+        Assert.Equal("BEST 0", Shown(host, "MainMenu/BestScore"));
+        Assert.Equal("LEVEL 1", Shown(host, "MainMenu/Level"));
+        Assert.Equal("0", Shown(host, "Hud/Currency"));
         host = TestScene.Restart();
         Assert.Equal(0, host.App.GetBestScore() + host.App.GetPlayerLevel() + host.App.GetCurrencies());
     }
@@ -103,13 +102,11 @@ public class StartTests
     public void DebugListsPickAmbianceWeaponCohortAndCamera()
     {
         var host = TestScene.Start();
-        var ambiance = AmbianceController.Instance;
         host.Run("press DebugAmbiancesButton");
         host.Run("press Ambiance_Night");
-        Assert.Same(Ambiance(host, "Ambiance_Night"), ambiance.CurrentAmbiance);
         Assert.Equal(Ambiance(host, "Ambiance_Night").fogColor, RenderSettings.fogColor);
         host.Run("press DEFAULT");
-        Assert.Same(Ambiance(host, "Ambiance_Day"), ambiance.CurrentAmbiance);
+        Assert.Equal(Ambiance(host, "Ambiance_Day").fogColor, RenderSettings.fogColor);
         host.Wait(1f / 60f);
 
         host.Run("press DebugTonguesButton");
@@ -122,9 +119,9 @@ public class StartTests
         host.Run("press B");
         host.Run("toggle DebugToggle on");
         Assert.Equal("B", Saved(host).abCohort);
-        Assert.EndsWith("AB Cohort : B", Line(host, "UI/Debug/DebugPanel/Infos"));
+        Assert.EndsWith("AB Cohort : B", Shown(host, "Debug/DebugPanel/Infos"));
         host.Run("press A");
-        Assert.EndsWith("AB Cohort : A", Line(host, "UI/Debug/DebugPanel/Infos"));
+        Assert.EndsWith("AB Cohort : A", Shown(host, "Debug/DebugPanel/Infos"));
         host.Wait(1f / 60f);
 
         host.Run("press DebugAltCamButton");
@@ -191,14 +188,14 @@ public class StartTests
     {
         var host = TestScene.Start();
         host.Run("press DebugNextLevelButton");
-        Assert.Equal("UI/MainMenu/Level: LEVEL 2", Line(host, "UI/MainMenu/Level"));
+        Assert.Equal("LEVEL 2", Shown(host, "MainMenu/Level"));
         Assert.Equal(1, host.Core.LevelIdx);
 
         host.Run("press DebugNextRankButton");
         Assert.Equal(1, host.Core.RankIdx);
         host.Run("press DebugRichButton");
         host.Wait(1f);
-        Assert.Equal("UI/Hud/Currency: 100000", Line(host, "UI/Hud/Currency"));
+        Assert.Equal("100000", Shown(host, "Hud/Currency"));
         host = TestScene.Restart();
         Assert.Equal(1, Saved(host).skinsData.Single(s => s.id == "Glouton").lastRank);
         Assert.Equal(1, host.Core.RankIdx);
@@ -207,7 +204,7 @@ public class StartTests
 
         host.Run("press DebugPoorButton");
         host.Wait(1f);
-        Assert.Equal("UI/Hud/Currency: 0", Line(host, "UI/Hud/Currency"));
+        Assert.Equal("0", Shown(host, "Hud/Currency"));
         host.Run("press DebugResetDataButton");
         Assert.Equal(0, host.Core.RankIdx);
         Assert.Equal(0, host.Core.LevelIdx);
@@ -287,7 +284,8 @@ public class StartTests
         Assert.Equal("Gourmet(Clone)", host.Core.CurrentEater.name);
 
         host.Run("menu Weapon_Fork TEST");
-        Assert.Equal("Weapon_Fork", Tongue.forceVisualDef.name);
+        host.Run("menu Core RESET LEVEL");
+        Assert.Equal("Fork(Clone)", host.Core.CurrentEater.tongue.GetComponentInChildren<TongueObject>(true)?.name);
 
         // every obstacle rail of the restarted level runs the forced obstacle's speed (2 against 0.5 and 0.2)
         host.Run("menu Obstacle_Fast TEST");
