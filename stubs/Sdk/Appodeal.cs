@@ -36,7 +36,7 @@ namespace AppodealAds.Unity.Api
         public const int BANNER_BOTTOM = 8;
         public const int REWARDED_VIDEO = 128;
 
-        public enum LogLevel { None, Debug, Verbose }
+        public enum LogLevel { Debug, Verbose }
 
         /// <summary>
         /// Test hooks: while NoFill is set no ad is loaded; FailNext makes the next interstitial or

@@ -45,16 +45,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Selectable : MonoBehaviour
-    {
-        [SerializeField] private bool m_Interactable = true;
-
-        public bool interactable
-        {
-            get { return m_Interactable; }
-            set { m_Interactable = value; }
-        }
-    }
+    public class Selectable : MonoBehaviour { }
 
     public class Button : Selectable
     {

@@ -4,21 +4,17 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
 
     /// <summary>A perspective camera looking down its forward axis; fieldOfView is vertical, the screen is Screen.width x height.</summary>
     public class Camera : Behaviour
     {
         [SerializeField] private float m_FieldOfView = 60f;
         [SerializeField] private float m_NearClipPlane = 0.3f;
-        [SerializeField] private float m_FarClipPlane = 1000f;
         [SerializeField] private Color m_BackgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
         [SerializeField] private int m_CullingMask = -1;
         [SerializeField] private CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
 
-        public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
-        public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-        public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
         public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
         public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
         public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
@@ -105,14 +101,7 @@ namespace UnityEngine
             return p;
         }
 
-        private float Get(string name) { Parameter p = Find(name, false); return p == null ? 0f : p.value; }
-
         public void SetBool(string name, bool value) { Find(name, true).value = value ? 1f : 0f; }
-        public bool GetBool(string name) { return Get(name) != 0f; }
-        public void SetInteger(string name, int value) { Find(name, true).value = value; }
-        public int GetInteger(string name) { return (int)Get(name); }
-        public void SetFloat(string name, float value) { Find(name, true).value = value; }
-        public float GetFloat(string name) { return Get(name); }
 
         /// <summary>The trigger stays set until ResetTrigger (there is no state machine to consume it).</summary>
         public void SetTrigger(string name)

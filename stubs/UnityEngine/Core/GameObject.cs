@@ -162,16 +162,12 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go.transform; } }
-        public string tag { get { return go.tag; } set { go.tag = value; } }
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
-        public T[] GetComponents<T>() { return go.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>(bool includeInactive = false) { return go.GetComponentInParent<T>(includeInactive); }
         public bool CompareTag(string tag) { return go.CompareTag(tag); }
-        public void SendMessage(string methodName, object value = null) { go.SendMessage(methodName, value); }
 
         internal virtual bool EnabledSelf { get { return true; } }
     }
@@ -220,12 +216,6 @@ namespace UnityEngine
             if (routine != null) routine.Stop();
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in routines.ToArray())
-                if (co.root == routine) co.Stop();
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine co in routines.ToArray()) co.Stop();
@@ -250,7 +240,6 @@ namespace UnityEngine
         internal enum Wait { Frame, Seconds, EndOfFrame, FixedUpdate, Routine }
 
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         internal Wait wait;
@@ -262,7 +251,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator root)
         {
             this.owner = owner;
-            this.root = root;
             stack.Push(root);
         }
 

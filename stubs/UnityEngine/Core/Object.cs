@@ -50,17 +50,10 @@ namespace UnityEngine
             return (T)Serializer.Clone(original, parent);
         }
 
-        public static Object Instantiate(Object original) { return Serializer.Clone(original, null); }
-
         /// <summary>Carried out at the end of the frame, or once t seconds of scaled time have passed.</summary>
         public static void Destroy(Object obj, float t = 0f)
         {
             if (obj) EngineHost.ScheduleDestroy(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj) EngineHost.DestroyNow(obj);
         }
 
         public static void DontDestroyOnLoad(Object target) { }

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-    public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
-    public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2, ContinuousSpeculative = 3 }
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2 }
+    public enum RigidbodyInterpolation { Interpolate = 1 }
+    public enum CollisionDetectionMode { ContinuousDynamic = 2 }
 
     public struct Ray
     {
@@ -21,17 +21,11 @@ namespace UnityEngine
 
         public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
         public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
-        public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
     }
 
     public struct RaycastHit
     {
         public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; }
-        public float distance { get; internal set; }
-        public Collider collider { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public class Collider : Component
@@ -113,7 +107,6 @@ namespace UnityEngine
         [SerializeField] private CollisionDetectionMode m_CollisionDetectionMode;
         private Vector3 m_Velocity;
 
-        public float mass { get { return m_Mass; } set { m_Mass = value; } }
         public bool useGravity { get { return m_UseGravity; } set { m_UseGravity = value; } }
         public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
         public bool detectCollisions { get { return m_DetectCollisions; } set { m_DetectCollisions = value; } }
@@ -128,7 +121,6 @@ namespace UnityEngine
             switch (mode)
             {
                 case ForceMode.Force: m_Velocity += force / m_Mass * Time.fixedDeltaTime; break;
-                case ForceMode.Acceleration: m_Velocity += force * Time.fixedDeltaTime; break;
                 case ForceMode.Impulse: m_Velocity += force / m_Mass; break;
                 case ForceMode.VelocityChange: m_Velocity += force; break;
             }
@@ -275,18 +267,17 @@ namespace UnityEngine
             {
                 Collider c = s.collider;
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                if (!Intersect(s, origin, dir, out float d, out Vector3 normal) || d > best) continue;
+                if (!Intersect(s, origin, dir, out float d) || d > best) continue;
                 best = d;
                 found = true;
-                hitInfo = new RaycastHit { point = origin + dir * d, normal = normal, distance = d, collider = c };
+                hitInfo = new RaycastHit { point = origin + dir * d };
             }
             return found;
         }
 
-        private static bool Intersect(Shape s, Vector3 o, Vector3 dir, out float dist, out Vector3 normal)
+        private static bool Intersect(Shape s, Vector3 o, Vector3 dir, out float dist)
         {
             dist = 0f;
-            normal = -dir;
             if (s.sphere)
             {
                 Vector3 center = s.center;
@@ -297,12 +288,10 @@ namespace UnityEngine
                 float disc = b * b - q;
                 if (disc < 0f) return false;
                 dist = Math.Max(0f, -b - (float)Math.Sqrt(disc));
-                normal = (o + dir * dist - center).normalized;
                 return true;
             }
             Vector3 min = s.min, max = s.max;
             float tmin = 0f, tmax = float.PositiveInfinity;
-            int axis = -1;
             for (int i = 0; i < 3; i++)
             {
                 if (Math.Abs(dir[i]) < 1e-8f)
@@ -312,17 +301,11 @@ namespace UnityEngine
                 }
                 float t1 = (min[i] - o[i]) / dir[i], t2 = (max[i] - o[i]) / dir[i];
                 if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; }
-                if (t1 > tmin) { tmin = t1; axis = i; }
+                if (t1 > tmin) tmin = t1;
                 tmax = Math.Min(tmax, t2);
                 if (tmin > tmax) return false;
             }
             dist = tmin;
-            if (axis >= 0)
-            {
-                Vector3 n = Vector3.zero;
-                n[axis] = dir[axis] > 0f ? -1f : 1f;
-                normal = n;
-            }
             return true;
         }
 

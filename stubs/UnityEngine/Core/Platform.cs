@@ -8,15 +8,8 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16,
-        WebGLPlayer = 17,
     }
 
     /// <summary>A player build on an Android device.</summary>
@@ -24,7 +17,6 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static string version { get; set; } = "1.0";
         public static int targetFrameRate { get; set; } = -1;
 
@@ -46,7 +38,6 @@ namespace UnityEngine
 
         public static void Log(object message) { Write(Convert.ToString(message)); }
         public static void LogFormat(string format, params object[] args) { Write(string.Format(format, args)); }
-        public static void LogWarning(object message) { Write("Warning: " + message); }
         public static void LogError(object message) { Write("Error: " + message); }
         public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         /// <summary>One line: the exception and the frame it was thrown from.</summary>
@@ -115,14 +106,10 @@ namespace UnityEngine
         public static bool HasKey(string key) { return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key); }
 
         public static int GetInt(string key, int defaultValue = 0) { return Data.ints.TryGetValue(key, out int v) ? v : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Data.floats.TryGetValue(key, out float v) ? v : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return Data.strings.TryGetValue(key, out string v) ? v : defaultValue; }
 
         public static void SetInt(string key, int value) { Remove(key); Data.ints[key] = value; Save(); }
-        public static void SetFloat(string key, float value) { Remove(key); Data.floats[key] = value; Save(); }
         public static void SetString(string key, string value) { Remove(key); Data.strings[key] = value; Save(); }
-
-        public static void DeleteKey(string key) { Remove(key); Save(); }
 
         public static void DeleteAll()
         {
@@ -134,13 +121,6 @@ namespace UnityEngine
     [Serializable]
     public struct LayerMask
     {
-        [SerializeField] private int m_Mask;
-
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-        public static implicit operator LayerMask(int value) { return new LayerMask { m_Mask = value }; }
-
         /// <summary>Layers are the host's data (EngineHost.RegisterLayer); unknown names give -1.</summary>
         public static int NameToLayer(string layerName) { return EngineHost.NameToLayer(layerName); }
     }

@@ -52,11 +52,9 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -84,15 +82,6 @@ namespace UnityEngine
         {
             Translate(new Vector3(x, y, z), relativeTo);
         }
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRotation = m_LocalRotation * q;
-            else rotation = q * rotation;
-        }
-
-        public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) { Rotate(new Vector3(x, y, z), relativeTo); }
 
         //---------------------------------------------------------------------------------------------
         public Transform parent
@@ -133,9 +122,6 @@ namespace UnityEngine
             if (p != null) p.children.Add(this);
         }
 
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
-
         /// <summary>Walks the children by index, as the engine does.</summary>
         public IEnumerator GetEnumerator()
         {
@@ -143,25 +129,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>No layout: anchoredPosition is the local x/y position; the other values are only kept.</summary>
+    /// <summary>No layout.</summary>
     public class RectTransform : Transform
     {
-        [SerializeField] private Vector2 m_SizeDelta = new Vector2(100f, 100f);
-        [SerializeField] private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
-        [SerializeField] private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
-        [SerializeField] private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
-
         internal RectTransform() { }
-
-        public Vector2 anchoredPosition
-        {
-            get { return localPosition; }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        }
-
-        public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
-        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
-        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
-        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
     }
 }

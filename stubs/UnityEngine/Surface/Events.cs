@@ -22,19 +22,9 @@ namespace UnityEngine.Events
             calls.Add(call);
         }
 
-        protected void RemoveCall(Delegate call)
-        {
-            calls.RemoveAll(c => c.Equals(call));
-        }
-
         protected Delegate[] Calls()
         {
             return calls.ToArray();
-        }
-
-        public void RemoveAllListeners()
-        {
-            calls.Clear();
         }
     }
 
@@ -42,7 +32,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
 
         public void Invoke()
         {
@@ -55,7 +44,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 
         public void Invoke(T0 arg0)
         {
@@ -68,7 +56,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
 
         public void Invoke(T0 arg0, T1 arg1)
         {
@@ -81,7 +68,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1, T2> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1, T2> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveCall(call); }
 
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {

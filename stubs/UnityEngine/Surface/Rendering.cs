@@ -55,7 +55,6 @@ namespace UnityEngine
         public float GetFloat(string name) { return floats.TryGetValue(name, out float f) ? f : 0f; }
 
         public void EnableKeyword(string keyword) { keywords.Add(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
     }
 
     public class Renderer : Component
@@ -76,16 +75,7 @@ namespace UnityEngine
         }
     }
 
-    public class Light : Behaviour
-    {
-        [SerializeField] private Color m_Color = Color.white;
-
-        public Color color
-        {
-            get { return m_Color; }
-            set { m_Color = value; }
-        }
-    }
+    public class Light : Behaviour { }
 
     public class CanvasGroup : Behaviour
     {
@@ -105,36 +95,19 @@ namespace UnityEngine
         public static Color fogColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
     }
 
-    /// <summary>
-    /// Play and Stop act on the system and the systems under it, as the engine's default does. Nothing is
-    /// simulated: emittedCount (not the engine's API, for tests) counts the particles Emit was asked for.
-    /// </summary>
+    /// <summary>Nothing is simulated: Play, Stop and Emit do nothing; main keeps the state the game sets.</summary>
     public class ParticleSystem : Component
     {
         [SerializeField] private float m_SimulationSpeed = 1f;
         [SerializeField] private MinMaxGradient m_StartColor = new MinMaxGradient(Color.white);
-        private bool playing;
 
-        public bool isPlaying { get { return playing; } }
-        public int emittedCount { get; private set; }
         public MainModule main { get { return new MainModule(this); } }
 
-        public void Play()
-        {
-            foreach (ParticleSystem system in GetComponentsInChildren<ParticleSystem>(true))
-                system.playing = true;
-        }
+        public void Play() { }
 
-        public void Stop()
-        {
-            foreach (ParticleSystem system in GetComponentsInChildren<ParticleSystem>(true))
-                system.playing = false;
-        }
+        public void Stop() { }
 
-        public void Emit(int count)
-        {
-            emittedCount += count;
-        }
+        public void Emit(int count) { }
 
         /// <summary>A handle on the system: its setters write straight into it, even on a copy of the struct.</summary>
         public struct MainModule
