@@ -27,8 +27,7 @@ public class AdsTests
     /// <summary>From the main menu: a first shot that eats, a second held into the obstacles.</summary>
     static void PlayToGameOver(GameHost host)
     {
-        host.Run("press PlayButton");
-        host.Wait(0.5f);
+        host.Play();
         host.Shot();
         host.Shot(1.5f, 1.5f);
     }
@@ -36,8 +35,7 @@ public class AdsTests
     /// <summary>From the main menu: level 1 played through to its finish screen.</summary>
     static void PlayToFinish(GameHost host)
     {
-        host.Run("press PlayButton");
-        host.Wait(0.5f);
+        host.Play();
         for (var i = 0; i < 6; i++)
             host.Shot();
     }
@@ -53,11 +51,6 @@ public class AdsTests
         host.Wait(0.1f);
         host.Run("release");
         host.Wait(1f);
-    }
-
-    static string Line(GameHost host, string path)
-    {
-        return host.Screen().Split('\n').FirstOrDefault(l => l.StartsWith(path + ": "));
     }
 
     static int Currency(GameHost host)
@@ -109,7 +102,7 @@ public class AdsTests
         host.Run("press SkinsButton");
         host.Run("press SkinsCloseButton");
         host.Wait(0.1f);
-        Assert.NotNull(Line(host, "UI/MainMenu/Level"));
+        Assert.NotNull(host.Shown("UI/MainMenu/Level"));
         Assert.Equal(1, Count(Appodeal.Shown, Appodeal.BANNER_BOTTOM));
 
         // NO_AD bought: no banner from the next launch on
@@ -145,7 +138,7 @@ public class AdsTests
         host.Run("press GameOverQuitButton");
         host.Wait(0.2f);
         Assert.Equal(0, Count(Appodeal.Shown, Appodeal.INTERSTITIAL));
-        Assert.NotNull(Line(host, "UI/MainMenu/Level"));
+        Assert.NotNull(host.Shown("UI/MainMenu/Level"));
 
         // a watched rewarded video counts as an ad and pushes the time rule far (completedAdDelaySeconds),
         // DalmevanAds' own pacing 30 s on: after that, only the count of games without an ad lets one play
@@ -164,13 +157,13 @@ public class AdsTests
 
         // the fourth game since that ad, ended through the finish screen (no rating asked): an ad
         PlayToFinish(host);
-        Assert.NotNull(Line(host, "UI/Finish/Title"));
+        Assert.NotNull(host.Shown("UI/Finish/Title"));
         Assert.InRange(Time.unscaledTime - rewardedTime, 30f, 120f);
         host.Run("press FinishContinueButton");
         host.Wait(0.2f);
         Assert.Equal(1, Count(Appodeal.Shown, Appodeal.INTERSTITIAL));
         Assert.Equal(new[] { "rv_shown", "fs_shown" }, Tenjin.SentEvents);
-        Assert.NotNull(Line(host, "UI/MainMenu/Level"));
+        Assert.NotNull(host.Shown("UI/MainMenu/Level"));
 
         // right after it: none
         PlayToGameOver(host);
@@ -184,8 +177,8 @@ public class AdsTests
         host.Wait(31f);
         PlayToGameOver(host);
         host.Run("press GameOverQuitButton");
-        Assert.NotNull(Line(host, "UI/MainMenu/Level"));
-        Assert.Null(Line(host, "UI/GameOver/Title"));
+        Assert.NotNull(host.Shown("UI/MainMenu/Level"));
+        Assert.Null(host.Shown("UI/GameOver/Title"));
         host.Wait(0.2f);
         Assert.Equal(1, Count(Appodeal.Shown, Appodeal.INTERSTITIAL));
         Assert.Equal(1, Tenjin.SentEvents.Count(e => e == "fs_shown"));
@@ -198,11 +191,11 @@ public class AdsTests
 
         // continue: VidCoin first
         PlayToGameOver(host);
-        Assert.NotNull(Line(host, "UI/GameOver/ContinueButton/ContinueTimer"));
+        Assert.NotNull(host.Shown("UI/GameOver/ContinueButton/ContinueTimer"));
         host.Run("press ContinueButton");
         host.Wait(0.2f);
-        Assert.Null(Line(host, "UI/GameOver/Title"));
-        Assert.NotNull(Line(host, "UI/CoreGame/Score"));
+        Assert.Null(host.Shown("UI/GameOver/Title"));
+        Assert.NotNull(host.Shown("UI/CoreGame/Score"));
         Assert.Equal(0, Count(Appodeal.Shown, Appodeal.REWARDED_VIDEO));
         Assert.Equal(new[] { "rv_shown" }, Tenjin.SentEvents);
         host.Shot(1.5f, 1.5f);
@@ -241,12 +234,12 @@ public class AdsTests
         host.Run("press DoubleCurrencyButton");
         host.Wait(0.2f);
         Assert.Equal(before, Currency(host));
-        Assert.NotNull(Line(host, "UI/Finish/DoubleCurrencyButton/CurrencyMult"));
+        Assert.NotNull(host.Shown("UI/Finish/DoubleCurrencyButton/CurrencyMult"));
         host.Run("press DoubleCurrencyButton");
         host.Wait(1f);
         Assert.Equal(before + 2 * won, Currency(host));
-        Assert.Equal("UI/Finish/CurrencyWon: +" + 3 * won + " coins", Line(host, "UI/Finish/CurrencyWon"));
-        Assert.Null(Line(host, "UI/Finish/DoubleCurrencyButton/CurrencyMult"));
+        Assert.Equal("+" + 3 * won + " coins", host.Shown("UI/Finish/CurrencyWon"));
+        Assert.Null(host.Shown("UI/Finish/DoubleCurrencyButton/CurrencyMult"));
     }
 
     [Fact]
@@ -279,10 +272,10 @@ public class AdsTests
 
             GameAnalytics.Events.Clear();
             PlayToGameOver(host);
-            var score = Line(host, "UI/GameOver/Score").Split(' ').Last();
+            var score = host.Shown("UI/GameOver/Score").Split(' ').Last();
             host.Run("press GameOverQuitButton");
             PlayToFinish(host);
-            var finalScore = Line(host, "UI/Finish/Score").Split(' ').Last();
+            var finalScore = host.Shown("UI/Finish/Score").Split(' ').Last();
             host.Run("press FinishContinueButton");
             host.Wait(0.1f);
             Assert.Equal(new[]
@@ -325,8 +318,8 @@ public class AdsTests
 
         // the second skin's price, asked once under this cohort (and cached)
         ShowSecondSkin(host);
-        var cost = Line(host, "UI/Skins/CharacPanel/CharacPurchaseButton/Cost");
-        Assert.Equal(cohort == "B" ? "UI/Skins/CharacPanel/CharacPurchaseButton/Cost: 300" : "UI/Skins/CharacPanel/CharacPurchaseButton/Cost: 500", cost);
+        var cost = host.Shown("UI/Skins/CharacPanel/CharacPurchaseButton/Cost");
+        Assert.Equal(cohort == "B" ? "300" : "500", cost);
 
         var other = cohort == "A" ? "B" : "A";
         GameAnalytics.Events.Clear();
@@ -335,8 +328,8 @@ public class AdsTests
         Assert.Equal(new[] { "CustomDimension01 " + other }, GameAnalytics.Events);
         host.Run("press SkinsCloseButton");
         ShowSecondSkin(host);
-        Assert.Equal(other == "B" ? "UI/Skins/CharacPanel/CharacPurchaseButton/Cost: 300" : "UI/Skins/CharacPanel/CharacPurchaseButton/Cost: 500",
-            Line(host, "UI/Skins/CharacPanel/CharacPurchaseButton/Cost"));
+        Assert.Equal(other == "B" ? "300" : "500",
+            host.Shown("UI/Skins/CharacPanel/CharacPurchaseButton/Cost"));
 
         host = TestScene.Restart();
         host.Wait(0.1f);

@@ -10,13 +10,6 @@ using Xunit;
 /// </summary>
 public class MetaTests
 {
-    /// <summary>What the screen shows at that path, null when nothing shows there.</summary>
-    static string Shown(GameHost host, string path)
-    {
-        var line = host.Screen().Split('\n').FirstOrDefault(l => l.StartsWith(path + ": "));
-        return line?.Substring(path.Length + 2);
-    }
-
     /// <summary>Drags the skins carousel one skin to the right and lets it snap.</summary>
     static void DragCarousel(GameHost host, int fromX = 540, int toX = 40)
     {
@@ -31,8 +24,7 @@ public class MetaTests
     /// <summary>Plays a level of that many zones to its end; watch keeps every screen on the way.</summary>
     static void PlayLevel(GameHost host, List<string> watch = null, int zones = 4)
     {
-        host.Run("press PlayButton");
-        host.Wait(0.5f);
+        host.Play();
         for (var i = 0; i <= zones; i++)
         {
             host.Run("touch 540 900");
@@ -67,10 +59,10 @@ public class MetaTests
         host.Run("type CohortInput A");
         host.Run("press SkinsButton");
         host.Wait(0.5f);
-        Assert.Equal("EQUIPPED", Shown(host, Charac + "SelectedTick"));
+        Assert.Equal("EQUIPPED", host.Shown(Charac + "SelectedTick"));
         DragCarousel(host);
-        Assert.Equal("500", Shown(host, Charac + "CharacPurchaseButton/Cost"));
-        Assert.Null(Shown(host, Charac + "SelectedTick"));
+        Assert.Equal("500", host.Shown(Charac + "CharacPurchaseButton/Cost"));
+        Assert.Null(host.Shown(Charac + "SelectedTick"));
 
         // too little currency: nothing spent, still locked
         host.Run("press CharacPurchaseButton");
@@ -85,17 +77,17 @@ public class MetaTests
         host.Run("press SkinsButton");
         host.Wait(0.5f);
         DragCarousel(host);
-        Assert.Equal("300", Shown(host, Charac + "CharacPurchaseButton/Cost"));
+        Assert.Equal("300", host.Shown(Charac + "CharacPurchaseButton/Cost"));
 
         host.Run("press DebugRichButton");
         host.Run("press CharacPurchaseButton");
         host.Wait(1f);
         Assert.Equal(100000 - 300, host.App.GetCurrencies());
-        Assert.Equal("99700", Shown(host, "UI/Hud/Currency"));
+        Assert.Equal("99700", host.Shown("UI/Hud/Currency"));
         Assert.Equal(new[] { gourmet }, purchased);
         Assert.Equal(gourmet, host.App.GetCurrentSkin());
-        Assert.Equal("EQUIPPED", Shown(host, Charac + "SelectedTick"));
-        Assert.Null(Shown(host, Charac + "CharacPurchaseButton/Cost"));
+        Assert.Equal("EQUIPPED", host.Shown(Charac + "SelectedTick"));
+        Assert.Null(host.Shown(Charac + "CharacPurchaseButton/Cost"));
 
         // an owned skin is not bought again
         host.Run("press CharacPurchaseButton");
@@ -104,18 +96,17 @@ public class MetaTests
 
         // back to the first skin, applied; then the bought one applied again
         DragCarousel(host, 40, 540);
-        Assert.Null(Shown(host, Charac + "SelectedTick"));
+        Assert.Null(host.Shown(Charac + "SelectedTick"));
         host.Run("press CharacApplyButton");
         Assert.Equal(host.Defs.Meta.skins[0], host.App.GetCurrentSkin());
-        Assert.Equal("EQUIPPED", Shown(host, Charac + "SelectedTick"));
+        Assert.Equal("EQUIPPED", host.Shown(Charac + "SelectedTick"));
         DragCarousel(host);
         host.Run("press CharacApplyButton");
         Assert.Equal(gourmet, host.App.GetCurrentSkin());
 
         host.Run("press SkinsCloseButton");
-        Assert.Equal("LEVEL 1", Shown(host, "UI/MainMenu/Level"));
-        host.Run("press PlayButton");
-        host.Wait(0.5f);
+        Assert.Equal("LEVEL 1", host.Shown("UI/MainMenu/Level"));
+        host.Play();
         Assert.Equal("Gourmet(Clone)", host.Core.CurrentEater.name);
 
         // the purchase outlives the program
@@ -143,10 +134,10 @@ public class MetaTests
         host.Run("press WeaponsTabButton");
         host.Wait(0.2f);
         Assert.Equal(2, host.Find("WeaponPanel").GetComponentsInChildren<UIWeaponSlot>().Length);
-        Assert.Equal("EQUIPPED", Shown(host, Weapon + "SelectedTick"));
+        Assert.Equal("EQUIPPED", host.Shown(Weapon + "SelectedTick"));
         PressSlot<UIWeaponSlot>(host, "WeaponPanel", 1);
-        Assert.Equal("250", Shown(host, Weapon + "WeaponPurchaseButton/Cost"));
-        Assert.Null(Shown(host, Weapon + "SelectedTick"));
+        Assert.Equal("250", host.Shown(Weapon + "WeaponPurchaseButton/Cost"));
+        Assert.Null(host.Shown(Weapon + "SelectedTick"));
 
         host.Run("press WeaponPurchaseButton");
         host.Run("press WeaponApplyButton");
@@ -159,8 +150,8 @@ public class MetaTests
         host.Wait(0.2f);
         Assert.Equal(100000 - 250, host.App.GetCurrencies());
         Assert.Equal(new[] { fork }, purchased);
-        Assert.Equal("EQUIPPED", Shown(host, Weapon + "SelectedTick"));
-        Assert.Null(Shown(host, Weapon + "WeaponPurchaseButton/Cost"));
+        Assert.Equal("EQUIPPED", host.Shown(Weapon + "SelectedTick"));
+        Assert.Null(host.Shown(Weapon + "WeaponPurchaseButton/Cost"));
         Assert.Contains("\"Weapon_Fork\",\"unlocked\":true", PlayerPrefs.GetString("SavedData"));
         host.Run("press WeaponPurchaseButton");
         Assert.Single(purchased);
@@ -174,8 +165,7 @@ public class MetaTests
         Assert.Equal(99750, host.App.GetCurrencies());
 
         host.Run("press SkinsCloseButton");
-        host.Run("press PlayButton");
-        host.Wait(0.5f);
+        host.Play();
         Assert.Equal("Fork(Clone)", host.Core.CurrentEater.tongue.GetComponentInChildren<TongueObject>(true)?.name);
 
     }
@@ -191,23 +181,23 @@ public class MetaTests
         Assert.Equal(host.App.GetCurrentSkin().ranks, slots.Select(s => s.skinDef));
 
         PressSlot<UIColorSlot>(host, "ColorPanel", 2);
-        Assert.Equal("RANK 1/3", Shown(host, Colors + "RankGauge/RankTxt"));
-        Assert.Equal("33%", Shown(host, Colors + "RankGauge/Gauge"));
-        Assert.Null(Shown(host, Colors + "SelectedTick"));
+        Assert.Equal("RANK 1/3", host.Shown(Colors + "RankGauge/RankTxt"));
+        Assert.Equal("33%", host.Shown(Colors + "RankGauge/Gauge"));
+        Assert.Null(host.Shown(Colors + "SelectedTick"));
         Assert.False(host.Find("ColorApplyButton").activeSelf);
         host.Run("press ColorApplyButton");
         Assert.Equal(0, host.App.GetCurrentSkinForcedRankIdx());
 
         host.Run("press DebugNextRankButton");
         PressSlot<UIColorSlot>(host, "ColorPanel", 2);
-        Assert.Equal("RANK 2/3", Shown(host, Colors + "RankGauge/RankTxt"));
-        Assert.Equal("67%", Shown(host, Colors + "RankGauge/Gauge"));
+        Assert.Equal("RANK 2/3", host.Shown(Colors + "RankGauge/RankTxt"));
+        Assert.Equal("67%", host.Shown(Colors + "RankGauge/Gauge"));
         PressSlot<UIColorSlot>(host, "ColorPanel", 1);
-        Assert.Null(Shown(host, Colors + "RankGauge/RankTxt"));
+        Assert.Null(host.Shown(Colors + "RankGauge/RankTxt"));
         Assert.True(host.Find("ColorApplyButton").activeInHierarchy);
         host.Run("press ColorApplyButton");
         Assert.Equal(1, host.App.GetCurrentSkinForcedRankIdx());
-        Assert.Equal("EQUIPPED", Shown(host, Colors + "SelectedTick"));
+        Assert.Equal("EQUIPPED", host.Shown(Colors + "SelectedTick"));
         Assert.Contains("\"lastRank\":1,\"forcedRank\":1", PlayerPrefs.GetString("SavedData"));
 
         // a lower reached rank applies too; the real rank stays
@@ -236,10 +226,10 @@ public class MetaTests
         var bar = screens.Where(sc => sc.Contains("UI/Finish/Title")).Select(sc => sc.Split('\n')
             .FirstOrDefault(l => l.StartsWith("UI/Finish/EaterRank/XpAfter: "))).ToList();
         Assert.Contains("UI/Finish/EaterRank/XpAfter: 100%", bar);
-        Assert.Equal(Mathf.RoundToInt((xp - 150) * 100f / 200f) + "%", Shown(host, Rank + "XpAfter"));
-        Assert.Equal("LONGER TONGUE!", Shown(host, Rank + "LenghtUp"));
-        Assert.Equal("MAX RANK", Shown(host, Rank + "RankMax"));
-        Assert.Null(Shown(host, Rank + "RankNum"));
+        Assert.Equal(Mathf.RoundToInt((xp - 150) * 100f / 200f) + "%", host.Shown(Rank + "XpAfter"));
+        Assert.Equal("LONGER TONGUE!", host.Shown(Rank + "LenghtUp"));
+        Assert.Equal("MAX RANK", host.Shown(Rank + "RankMax"));
+        Assert.Null(host.Shown(Rank + "RankNum"));
 
         // the rank up outlives the program
         host = TestScene.Restart();
@@ -253,10 +243,10 @@ public class MetaTests
         var host = TestScene.Start();
         host.Run("press DebugRichButton");
         host.Wait(1f);
-        Assert.Equal("100000", Shown(host, "UI/Hud/Currency"));
+        Assert.Equal("100000", host.Shown("UI/Hud/Currency"));
         host.Run("press DebugPoorButton");
         host.Wait(1f);
-        Assert.Equal("0", Shown(host, "UI/Hud/Currency"));
+        Assert.Equal("0", host.Shown("UI/Hud/Currency"));
 
         var screens = new List<string>();
         PlayLevel(host, screens);
@@ -264,20 +254,20 @@ public class MetaTests
         Assert.True(won > 0);
         Assert.Contains(screens, sc => sc.Contains("UI/Hud/SpawnCont/PopCurrency(Clone): +"));
         Assert.Equal(won, host.App.GetCurrencies());
-        Assert.Equal(won.ToString(), Shown(host, "UI/Hud/Currency"));
-        Assert.Equal("+" + won + " coins", Shown(host, "UI/Finish/CurrencyWon"));
-        Assert.Equal("x3", Shown(host, "UI/Finish/DoubleCurrencyButton/CurrencyMult"));
+        Assert.Equal(won.ToString(), host.Shown("UI/Hud/Currency"));
+        Assert.Equal("+" + won + " coins", host.Shown("UI/Finish/CurrencyWon"));
+        Assert.Equal("x3", host.Shown("UI/Finish/DoubleCurrencyButton/CurrencyMult"));
         // one rank up at most from the first rank: no max mark, no longer tongue
-        Assert.Null(Shown(host, Rank + "RankMax"));
-        Assert.Null(Shown(host, Rank + "LenghtUp"));
-        Assert.NotNull(Shown(host, Rank + "RankNum"));
+        Assert.Null(host.Shown(Rank + "RankMax"));
+        Assert.Null(host.Shown(Rank + "LenghtUp"));
+        Assert.NotNull(host.Shown(Rank + "RankNum"));
 
         // an ad that fails pays nothing and leaves the button
         Appodeal.FailNext = VidCoinAndroid.FailNext = true;
         host.Run("press DoubleCurrencyButton");
         host.Wait(0.5f);
         Assert.Equal(won, host.App.GetCurrencies());
-        Assert.NotNull(Shown(host, "UI/Finish/DoubleCurrencyButton/CurrencyMult"));
+        Assert.NotNull(host.Shown("UI/Finish/DoubleCurrencyButton/CurrencyMult"));
         Appodeal.FailNext = VidCoinAndroid.FailNext = false;
 
         var shown = Appodeal.Shown.Count;
@@ -285,13 +275,13 @@ public class MetaTests
         host.Wait(1f);
         Assert.Equal(Appodeal.REWARDED_VIDEO, Appodeal.Shown.Skip(shown).Single());
         Assert.Equal(3 * won, host.App.GetCurrencies());
-        Assert.Equal((3 * won).ToString(), Shown(host, "UI/Hud/Currency"));
-        Assert.Equal("+" + 3 * won + " coins", Shown(host, "UI/Finish/CurrencyWon"));
-        Assert.Null(Shown(host, "UI/Finish/DoubleCurrencyButton/CurrencyMult"));
+        Assert.Equal((3 * won).ToString(), host.Shown("UI/Hud/Currency"));
+        Assert.Equal("+" + 3 * won + " coins", host.Shown("UI/Finish/CurrencyWon"));
+        Assert.Null(host.Shown("UI/Finish/DoubleCurrencyButton/CurrencyMult"));
 
         host.Run("press FinishContinueButton");
         host.Wait(1f);
-        Assert.Equal((3 * won).ToString(), Shown(host, "UI/Hud/Currency"));
+        Assert.Equal((3 * won).ToString(), host.Shown("UI/Hud/Currency"));
         Assert.Equal(3 * won, TestScene.Restart().App.GetCurrencies());
     }
 
@@ -300,19 +290,19 @@ public class MetaTests
     {
         var host = TestScene.Start();
         host.Run("press ShopButton");
-        Assert.Equal("+50", Shown(host, "UI/Shop/WinCurrencyButton/CurrencyToWin"));
+        Assert.Equal("+50", host.Shown("UI/Shop/WinCurrencyButton/CurrencyToWin"));
         host.Run("press WinCurrencyButton");
         host.Wait(0.2f);
         Assert.Equal(50, host.App.GetCurrencies());
-        Assert.Null(Shown(host, "UI/Shop/Title"));
+        Assert.Null(host.Shown("UI/Shop/Title"));
         Assert.Contains("UI/Hud/SpawnCont/PopCurrency(Clone): +50 coin", host.Screen());
         host.Wait(1f);
-        Assert.Equal("50", Shown(host, "UI/Hud/Currency"));
+        Assert.Equal("50", host.Shown("UI/Hud/Currency"));
 
         Appodeal.NoFill = VidCoinAndroid.NoFill = true;
         host.Run("press ShopButton");
-        Assert.Equal("SHOP", Shown(host, "UI/Shop/Title"));
-        Assert.Null(Shown(host, "UI/Shop/WinCurrencyButton/CurrencyToWin"));
+        Assert.Equal("SHOP", host.Shown("UI/Shop/Title"));
+        Assert.Null(host.Shown("UI/Shop/WinCurrencyButton/CurrencyToWin"));
     }
 
     [Fact]
@@ -324,7 +314,7 @@ public class MetaTests
         Assert.Equal(2, host.App.GetPlayerLevel());
         host.Run("press FinishContinueButton");
         host.Wait(0.2f);
-        Assert.Equal("ENJOYING GLOUTON? RATE US!", Shown(host, "UI/Rate/Title"));
+        Assert.Equal("ENJOYING GLOUTON? RATE US!", host.Shown("UI/Rate/Title"));
         Assert.Contains("\"rateAskedLevel\":2", PlayerPrefs.GetString("SavedData"));
 
         var logs = new List<string>();
@@ -333,8 +323,8 @@ public class MetaTests
         host.Wait(0.2f);
         Debug.Logged -= logs.Add;
         Assert.Contains("OpenURL market://details?id=com.torvevik.glouton", logs);
-        Assert.Null(Shown(host, "UI/Rate/Title"));
-        Assert.Equal("LEVEL 3", Shown(host, "UI/MainMenu/Level"));
+        Assert.Null(host.Shown("UI/Rate/Title"));
+        Assert.Equal("LEVEL 3", host.Shown("UI/MainMenu/Level"));
 
         // the store page takes the player away: the answer must outlive the program
         host = TestScene.Restart();
@@ -353,11 +343,11 @@ public class MetaTests
         for (var level = 0; level <= 5; level++)
         {
             rate.ShowIfNeeded(answers.Add);
-            if (Shown(host, "UI/Rate/Title") != null)
+            if (host.Shown("UI/Rate/Title") != null)
             {
                 asked.Add(level);
                 host.Run("press RateNoButton");
-                Assert.Null(Shown(host, "UI/Rate/Title"));
+                Assert.Null(host.Shown("UI/Rate/Title"));
             }
             host.Run("press DebugNextLevelButton");
         }

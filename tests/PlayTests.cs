@@ -10,18 +10,10 @@ using Appodeal = AppodealAds.Unity.Api.Appodeal;
 /// </summary>
 public class PlayTests
 {
-    /// <summary>What the screen shows at that path, or null when it is not shown.</summary>
-    static string Shown(GameHost host, string path)
-    {
-        var line = host.Screen().Split('\n').FirstOrDefault(l => l.StartsWith(path + ": "));
-        return line?.Substring(path.Length + 2);
-    }
-
     static GameHost Play()
     {
         var host = TestScene.Start();
-        host.Run("press PlayButton");
-        host.Wait(0.5f);
+        host.Play();
         return host;
     }
 
@@ -97,9 +89,9 @@ public class PlayTests
         Assert.Equal(incs.Sum(i => i.inc), core.Score);
 
         host.Wait(0.5f);
-        Assert.Equal(core.Score.ToString(), Shown(host, "UI/CoreGame/Score"));
-        Assert.Equal((core.MaxToEat - core.RemainingToEat).ToString(), Shown(host, "UI/CoreGame/RemainingBalls"));
-        Assert.Equal(Mathf.RoundToInt(core.CompletionRatio * 100) + "%", Shown(host, "UI/CoreGame/CompletionGauge"));
+        Assert.Equal(core.Score.ToString(), host.Shown("UI/CoreGame/Score"));
+        Assert.Equal((core.MaxToEat - core.RemainingToEat).ToString(), host.Shown("UI/CoreGame/RemainingBalls"));
+        Assert.Equal(Mathf.RoundToInt(core.CompletionRatio * 100) + "%", host.Shown("UI/CoreGame/CompletionGauge"));
     }
 
     [Fact]
@@ -121,7 +113,7 @@ public class PlayTests
         Assert.True(core.FireReady);
         host.Wait(1f);
         Assert.True(core.FireReady);
-        Assert.Equal("100%", Shown(host, "UI/CoreGame/FireButton/FireGauge"));
+        Assert.Equal("100%", host.Shown("UI/CoreGame/FireButton/FireGauge"));
         Assert.Equal(ambiance.fogColor, RenderSettings.fogColor);
 
         host.Run("press FireButton");
@@ -138,7 +130,7 @@ public class PlayTests
         host.Run("release");
         host.Wait(3f);
         Assert.Same(core.GS_STARTED, core.GameStateMachine.CurrentState);
-        Assert.Null(Shown(host, "UI/GameOver/Title"));
+        Assert.Null(host.Shown("UI/GameOver/Title"));
         Assert.Empty(Zones(host)[2].eatables);
         // fire lasts one shot
         Assert.False(eater.OnFire);
@@ -193,22 +185,21 @@ public class PlayTests
         var core = host.Core;
         Die(host);
         Assert.False(core.CurrentEater.visualObj.gameObject.activeSelf);
-        Assert.Equal("GAME OVER", Shown(host, "UI/GameOver/Title"));
-        Assert.Equal(core.Score.ToString(), Shown(host, "UI/GameOver/Score"));
-        Assert.Equal("LEVEL 1", Shown(host, "UI/GameOver/Level"));
-        Assert.Equal((int)(core.CompletionRatio * 100) + "%", Shown(host, "UI/GameOver/Completion"));
-        Assert.InRange(int.Parse(Shown(host, "UI/GameOver/ContinueButton/ContinueTimer")), 1, 5);
+        Assert.Equal("GAME OVER", host.Shown("UI/GameOver/Title"));
+        Assert.Equal(core.Score.ToString(), host.Shown("UI/GameOver/Score"));
+        Assert.Equal("LEVEL 1", host.Shown("UI/GameOver/Level"));
+        Assert.Equal((int)(core.CompletionRatio * 100) + "%", host.Shown("UI/GameOver/Completion"));
+        Assert.InRange(int.Parse(host.Shown("UI/GameOver/ContinueButton/ContinueTimer")), 1, 5);
         Assert.Equal(core.Score, host.App.GetBestScore());
         // the continue offer runs out after continueDuration
         host.Wait(host.App.metaDef.continueDuration);
-        Assert.Null(Shown(host, "UI/GameOver/ContinueButton/ContinueTimer"));
+        Assert.Null(host.Shown("UI/GameOver/ContinueButton/ContinueTimer"));
         host.Run("press GameOverQuitButton");
         host.Wait(0.5f);
-        Assert.Equal("LEVEL 1", Shown(host, "UI/MainMenu/Level"));
+        Assert.Equal("LEVEL 1", host.Shown("UI/MainMenu/Level"));
 
         // a new run: Continue through a rewarded ad revives the eater in the zone it died in
-        host.Run("press PlayButton");
-        host.Wait(0.5f);
+        host.Play();
         Die(host);
         var zone = core.CurrentZone;
         // a zone emptied by the deadly shot is then jumped over
@@ -221,7 +212,7 @@ public class PlayTests
         host.Wait(0.1f);
         Assert.Equal(zone.eaterPos.position, core.CurrentEater.transform.position);
         host.Wait(2f);
-        Assert.Null(Shown(host, "UI/GameOver/Title"));
+        Assert.Null(host.Shown("UI/GameOver/Title"));
         Assert.Equal(ads + 1, Appodeal.Shown.Count(t => t == Appodeal.REWARDED_VIDEO));
         Assert.NotSame(dead, core.CurrentEater);
         Assert.Same(expected, core.CurrentZone);
@@ -230,11 +221,11 @@ public class PlayTests
 
         // dying again: no second continue
         Die(host);
-        Assert.Equal("GAME OVER", Shown(host, "UI/GameOver/Title"));
-        Assert.Null(Shown(host, "UI/GameOver/ContinueButton/ContinueTimer"));
+        Assert.Equal("GAME OVER", host.Shown("UI/GameOver/Title"));
+        Assert.Null(host.Shown("UI/GameOver/ContinueButton/ContinueTimer"));
         host.Run("press GameOverQuitButton");
         host.Wait(0.5f);
-        Assert.Equal("LEVEL 1", Shown(host, "UI/MainMenu/Level"));
+        Assert.Equal("LEVEL 1", host.Shown("UI/MainMenu/Level"));
     }
 
     [Fact]
@@ -245,28 +236,28 @@ public class PlayTests
         var core = host.Core;
         Assert.Same(core.GS_LEVEL_ENDED, core.GameStateMachine.CurrentState);
         Assert.True(core.CurrentZone.last);
-        Assert.Equal("LEVEL COMPLETE", Shown(host, "UI/Finish/Title"));
-        Assert.Equal(core.Score.ToString(), Shown(host, "UI/Finish/Score"));
-        Assert.Equal("+" + host.App.WonCurrency + " coins", Shown(host, "UI/Finish/CurrencyWon"));
+        Assert.Equal("LEVEL COMPLETE", host.Shown("UI/Finish/Title"));
+        Assert.Equal(core.Score.ToString(), host.Shown("UI/Finish/Score"));
+        Assert.Equal("+" + host.App.WonCurrency + " coins", host.Shown("UI/Finish/CurrencyWon"));
         Assert.True(host.App.WonCurrency > 0);
         // the XP bar ends on the new rank's fill (the rank change is applied by then)
         var skin = host.App.GetCurrentSkinData();
-        Assert.Equal(Mathf.RoundToInt(100f * skin.totalXp / host.App.GetCurrentRankDef().xpToNext) + "%", Shown(host, "UI/Finish/EaterRank/XpAfter"));
+        Assert.Equal(Mathf.RoundToInt(100f * skin.totalXp / host.App.GetCurrentRankDef().xpToNext) + "%", host.Shown("UI/Finish/EaterRank/XpAfter"));
         Assert.True(skin.totalXp > 0 || skin.lastRank > 0);
 
         // its Continue goes back to the menu with the next level ready
         var score = core.Score;
         host.Run("press FinishContinueButton");
         host.Wait(0.5f);
-        Assert.Equal("LEVEL 2", Shown(host, "UI/MainMenu/Level"));
-        Assert.Null(Shown(host, "UI/Finish/Title"));
+        Assert.Equal("LEVEL 2", host.Shown("UI/MainMenu/Level"));
+        Assert.Null(host.Shown("UI/Finish/Title"));
         Assert.Equal(1, core.LevelIdx);
         Assert.Equal(host.Defs.Core.GetLevel(1).name, core.CurrentLevel.name);
 
         // LEVEL_IDX and the best score are saved: the next launch shows them
         host = TestScene.Restart();
-        Assert.Equal("LEVEL 2", Shown(host, "UI/MainMenu/Level"));
-        Assert.Equal("BEST " + score, Shown(host, "UI/MainMenu/BestScore"));
+        Assert.Equal("LEVEL 2", host.Shown("UI/MainMenu/Level"));
+        Assert.Equal("BEST " + score, host.Shown("UI/MainMenu/BestScore"));
     }
 
     /// <summary>Zones, eaters and levels under the core game's container, and its chests broken.</summary>
@@ -303,8 +294,7 @@ public class PlayTests
         AssertCleanStart(host, zones);
 
         // the restarted run plays as a first one: one score per bite, nothing from the dead run
-        host.Run("press PlayButton");
-        host.Wait(0.5f);
+        host.Play();
         var bites = 0;
         host.Core.onScore.AddListener((inc, t, special) => bites += special ? 0 : 1);
         host.Shot();

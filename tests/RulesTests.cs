@@ -8,14 +8,6 @@ using Xunit;
 /// </summary>
 public class RulesTests
 {
-    static SavedData Saved(GameHost host) { return host.App.savedDataController.SavedData; }
-
-    static string Shown(GameHost host, string path)
-    {
-        var line = host.Screen().Split('\n').FirstOrDefault(l => l.StartsWith("UI/" + path + ": "));
-        return line?.Substring(path.Length + 5);
-    }
-
     [Fact]
     public void InventoryFindsItsCountsAgainAfterAReload()
     {
@@ -26,22 +18,21 @@ public class RulesTests
         host = TestScene.Restart();
         Assert.Equal(100000, host.App.GetCurrencies());
         Assert.Equal(1, host.App.GetPlayerLevel());
-        Assert.Equal("100000", Shown(host, "Hud/Currency"));
-        Assert.Equal("LEVEL 2", Shown(host, "MainMenu/Level"));
+        Assert.Equal("100000", host.Shown("UI/Hud/Currency"));
+        Assert.Equal("LEVEL 2", host.Shown("UI/MainMenu/Level"));
 
         // a reward after the reload adds to the loaded count, under the same key
         host.Run("press DebugRichButton");
         host = TestScene.Restart();
         Assert.Equal(200000, host.App.GetCurrencies());
-        Assert.Single(Saved(host).inventory.units, u => u.type.category == SavedDataTUCategory.CURRENCY);
+        Assert.Single(host.Saved().inventory.units, u => u.type.category == SavedDataTUCategory.CURRENCY);
     }
 
     [Fact]
     public void ARestartedLevelStartsClean()
     {
         var host = TestScene.Start();
-        host.Run("press PlayButton");
-        host.Wait(0.5f);
+        host.Play();
         host.Shot();
         var firstShotScore = host.Core.Score;
         // play on to the chest and break it
@@ -69,7 +60,7 @@ public class RulesTests
         // the same first shot scores the same: no listener of the last run is left or doubled
         host.Shot();
         Assert.Equal(firstShotScore, host.Core.Score);
-        Assert.Equal(firstShotScore.ToString(), Shown(host, "CoreGame/Score"));
+        Assert.Equal(firstShotScore.ToString(), host.Shown("UI/CoreGame/Score"));
     }
 
     [Fact]
@@ -78,25 +69,25 @@ public class RulesTests
         var host = TestScene.Start();
         host.Run("press DebugRichButton");
         host.Wait(1f / 60f);
-        var shown = long.Parse(Shown(host, "Hud/Currency"));
+        var shown = long.Parse(host.Shown("UI/Hud/Currency"));
         Assert.InRange(shown, 1, 99999);
         host.Wait(0.1f);
-        var later = long.Parse(Shown(host, "Hud/Currency"));
+        var later = long.Parse(host.Shown("UI/Hud/Currency"));
         Assert.InRange(later, shown + 1, 99999);
         host.Wait(0.5f);
-        Assert.Equal("100000", Shown(host, "Hud/Currency"));
+        Assert.Equal("100000", host.Shown("UI/Hud/Currency"));
     }
 
     [Fact]
     public void TheCohortIsDrawnOnceAndKept()
     {
         var host = TestScene.Start();
-        var cohort = Saved(host).abCohort;
+        var cohort = host.Saved().abCohort;
         Assert.Contains(cohort, new[] { "A", "B" });
         for (var i = 0; i < 3; i++)
         {
             host = TestScene.Restart();
-            Assert.Equal(cohort, Saved(host).abCohort);
+            Assert.Equal(cohort, host.Saved().abCohort);
             Assert.Equal(cohort, host.App.abCohortProvider.GetPlayerCohort());
         }
 
@@ -104,6 +95,6 @@ public class RulesTests
         host.Run("press DebugCohortsButton");
         host.Run("press NO COHORT");
         host = TestScene.Restart();
-        Assert.Equal("", Saved(host).abCohort);
+        Assert.Equal("", host.Saved().abCohort);
     }
 }

@@ -11,21 +11,7 @@ using Xunit;
 /// </summary>
 public class StartTests
 {
-    static SavedData Saved(GameHost host) { return host.App.savedDataController.SavedData; }
-
-    static string Shown(GameHost host, string path)
-    {
-        var line = host.Screen().Split('\n').FirstOrDefault(l => l.StartsWith("UI/" + path + ": "));
-        return line?.Substring(path.Length + 5);
-    }
-
     static AmbianceDef Ambiance(GameHost host, string name) { return (AmbianceDef)host.Defs.Assets.First(a => a.name == name); }
-
-    static void Play(GameHost host)
-    {
-        host.Run("press PlayButton");
-        host.Wait(0.5f);
-    }
 
     //---------------------------------------------------------------------------------------------
     [Fact]
@@ -33,9 +19,9 @@ public class StartTests
     {
         var host = TestScene.Start();
         host.Wait(2f / 60f);
-        Assert.Equal("v1.0.0", Shown(host, "MainMenu/Version"));
-        Assert.Equal("BEST 0", Shown(host, "MainMenu/BestScore"));
-        Assert.Equal("LEVEL 1", Shown(host, "MainMenu/Level"));
+        Assert.Equal("v1.0.0", host.Shown("UI/MainMenu/Version"));
+        Assert.Equal("BEST 0", host.Shown("UI/MainMenu/BestScore"));
+        Assert.Equal("LEVEL 1", host.Shown("UI/MainMenu/Level"));
         Assert.True(Appodeal.BannerVisible);
         Assert.Contains(Appodeal.BANNER_BOTTOM, Appodeal.Shown);
     }
@@ -50,7 +36,7 @@ public class StartTests
         Assert.False(AppSettings.Instance.VibrationsEnabled);
         Assert.False(VibrationManager.Enabled);
         Assert.False(audio.SFXEnabled || audio.MusicEnabled);
-        Assert.False(Saved(host).vibrationEnabled || Saved(host).audioEnabled);
+        Assert.False(host.Saved().vibrationEnabled || host.Saved().audioEnabled);
 
         host = TestScene.Restart();
         audio = host.App.GetComponent<AudioManager>();
@@ -58,7 +44,7 @@ public class StartTests
         Assert.False(VibrationManager.Enabled);
         Assert.False(audio.SFXEnabled || audio.MusicEnabled);
         var vibrations = Handheld.VibrateCount;
-        Play(host);
+        host.Play();
         host.Shot();
         Assert.Equal(vibrations, Handheld.VibrateCount);
 
@@ -74,7 +60,7 @@ public class StartTests
     public void SavedDataOutlivesARestartAndTheDebugResetClearsIt()
     {
         var host = TestScene.Start();
-        Play(host);
+        host.Play();
         for (var i = 0; i < 8 && !host.Screen().Contains("LEVEL COMPLETE"); i++)
             host.Shot();
         var score = host.Core.Score;
@@ -82,15 +68,15 @@ public class StartTests
         Assert.True(score > 0 && currency > 0);
 
         host = TestScene.Restart();
-        Assert.Equal("BEST " + score, Shown(host, "MainMenu/BestScore"));
-        Assert.Equal("LEVEL 2", Shown(host, "MainMenu/Level"));
-        Assert.Equal(currency.ToString(), Shown(host, "Hud/Currency"));
+        Assert.Equal("BEST " + score, host.Shown("UI/MainMenu/BestScore"));
+        Assert.Equal("LEVEL 2", host.Shown("UI/MainMenu/Level"));
+        Assert.Equal(currency.ToString(), host.Shown("UI/Hud/Currency"));
 
         host.Run("press DebugResetDataButton");
         host.Wait(1f);
-        Assert.Equal("BEST 0", Shown(host, "MainMenu/BestScore"));
-        Assert.Equal("LEVEL 1", Shown(host, "MainMenu/Level"));
-        Assert.Equal("0", Shown(host, "Hud/Currency"));
+        Assert.Equal("BEST 0", host.Shown("UI/MainMenu/BestScore"));
+        Assert.Equal("LEVEL 1", host.Shown("UI/MainMenu/Level"));
+        Assert.Equal("0", host.Shown("UI/Hud/Currency"));
         host = TestScene.Restart();
         Assert.Equal(0, host.App.GetBestScore() + host.App.GetPlayerLevel() + host.App.GetCurrencies());
     }
@@ -118,10 +104,10 @@ public class StartTests
         host.Run("press DebugCohortsButton");
         host.Run("press B");
         host.Run("toggle DebugToggle on");
-        Assert.Equal("B", Saved(host).abCohort);
-        Assert.EndsWith("AB Cohort : B", Shown(host, "Debug/DebugPanel/Infos"));
+        Assert.Equal("B", host.Saved().abCohort);
+        Assert.EndsWith("AB Cohort : B", host.Shown("UI/Debug/DebugPanel/Infos"));
         host.Run("press A");
-        Assert.EndsWith("AB Cohort : A", Shown(host, "Debug/DebugPanel/Infos"));
+        Assert.EndsWith("AB Cohort : A", host.Shown("UI/Debug/DebugPanel/Infos"));
         host.Wait(1f / 60f);
 
         host.Run("press DebugAltCamButton");
@@ -179,7 +165,7 @@ public class StartTests
         Assert.Equal(new Color(1f, 128f / 255f, 0f, 1f), cam.backgroundColor);
 
         host.Run("toggle DebugForceFireToggle on");
-        Play(host);
+        host.Play();
         Assert.True(host.Core.CurrentEater.OnFire);
     }
 
@@ -188,23 +174,23 @@ public class StartTests
     {
         var host = TestScene.Start();
         host.Run("press DebugNextLevelButton");
-        Assert.Equal("LEVEL 2", Shown(host, "MainMenu/Level"));
+        Assert.Equal("LEVEL 2", host.Shown("UI/MainMenu/Level"));
         Assert.Equal(1, host.Core.LevelIdx);
 
         host.Run("press DebugNextRankButton");
         Assert.Equal(1, host.Core.RankIdx);
         host.Run("press DebugRichButton");
         host.Wait(1f);
-        Assert.Equal("100000", Shown(host, "Hud/Currency"));
+        Assert.Equal("100000", host.Shown("UI/Hud/Currency"));
         host = TestScene.Restart();
-        Assert.Equal(1, Saved(host).skinsData.Single(s => s.id == "Glouton").lastRank);
+        Assert.Equal(1, host.Saved().skinsData.Single(s => s.id == "Glouton").lastRank);
         Assert.Equal(1, host.Core.RankIdx);
         Assert.Equal(100000, host.App.GetCurrencies());
         Assert.Equal(1, host.App.GetPlayerLevel());
 
         host.Run("press DebugPoorButton");
         host.Wait(1f);
-        Assert.Equal("0", Shown(host, "Hud/Currency"));
+        Assert.Equal("0", host.Shown("UI/Hud/Currency"));
         host.Run("press DebugResetDataButton");
         Assert.Equal(0, host.Core.RankIdx);
         Assert.Equal(0, host.Core.LevelIdx);
@@ -232,7 +218,7 @@ public class StartTests
         AssertApplied(host, night);
         Assert.Equal(night.GetSpecialColor("ground").color, dust.main.startColor.color);
 
-        Play(host);
+        host.Play();
         host.Run("press DebugFireReadyButton");
         host.Run("press FireButton");
         Assert.True(host.Core.CurrentEater.OnFire);

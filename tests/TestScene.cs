@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using AppodealAds.Unity.Api;
 using GameAnalyticsSDK;
@@ -49,6 +50,25 @@ public static class TestScene
             if (p.SetMethod != null && p.PropertyType == typeof(bool))
                 p.SetValue(null, false);
         }
+    }
+
+    /// <summary>What the screen shows at that path (e.g. "UI/MainMenu/Level"), or null when nothing shows there.</summary>
+    public static string Shown(this GameHost host, string path)
+    {
+        var line = host.Screen().Split('\n').FirstOrDefault(l => l.StartsWith(path + ": "));
+        return line?.Substring(path.Length + 2);
+    }
+
+    public static SavedData Saved(this GameHost host)
+    {
+        return host.App.savedDataController.SavedData;
+    }
+
+    /// <summary>The main menu's play button, and the eater's jump in.</summary>
+    public static void Play(this GameHost host)
+    {
+        host.Run("press PlayButton");
+        host.Wait(0.5f);
     }
 
     /// <summary>One tongue shot: the finger down at the screen's middle for `hold` seconds, then the tongue's way back.</summary>
