@@ -270,10 +270,10 @@ public class MetaTests
         Assert.NotNull(host.Shown("UI/Finish/DoubleCurrencyButton/CurrencyMult"));
         Appodeal.FailNext = VidCoinAndroid.FailNext = false;
 
-        var shown = Appodeal.Shown.Count;
+        var shown = Tenjin.SentEvents.Count;
         host.Run("press DoubleCurrencyButton");
         host.Wait(1f);
-        Assert.Equal(Appodeal.REWARDED_VIDEO, Appodeal.Shown.Skip(shown).Single());
+        Assert.Equal("rv_shown", Tenjin.SentEvents.Skip(shown).Single());
         Assert.Equal(3 * won, host.App.GetCurrencies());
         Assert.Equal((3 * won).ToString(), host.Shown("UI/Hud/Currency"));
         Assert.Equal("+" + 3 * won + " coins", host.Shown("UI/Finish/CurrencyWon"));

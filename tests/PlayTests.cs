@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Appodeal = AppodealAds.Unity.Api.Appodeal;
 
 /// <summary>
 /// The core game as a player plays it, through the host's scene: the main menu's play button, touches
@@ -207,13 +206,13 @@ public class PlayTests
         var dead = core.CurrentEater;
         var score = core.Score;
         host.Wait(1f);
-        var ads = Appodeal.Shown.Count(t => t == Appodeal.REWARDED_VIDEO);
+        var ads = Tenjin.SentEvents.Count(e => e == "rv_shown");
         host.Run("press ContinueButton");
         host.Wait(0.1f);
         Assert.Equal(zone.eaterPos.position, core.CurrentEater.transform.position);
         host.Wait(2f);
         Assert.Null(host.Shown("UI/GameOver/Title"));
-        Assert.Equal(ads + 1, Appodeal.Shown.Count(t => t == Appodeal.REWARDED_VIDEO));
+        Assert.Equal(ads + 1, Tenjin.SentEvents.Count(e => e == "rv_shown"));
         Assert.NotSame(dead, core.CurrentEater);
         Assert.Same(expected, core.CurrentZone);
         Assert.Equal(expected.eaterPos.position, core.CurrentEater.transform.position);
