@@ -48,8 +48,8 @@ public class StartTests
         host.Shot();
         Assert.Equal(vibrations, Handheld.VibrateCount);
 
-        host.Run("toggle VibrationToggle on");
         host.Run("toggle SoundToggle on");
+        host.Run("toggle VibrationToggle on");
         host = TestScene.Restart();
         Assert.True(VibrationManager.Enabled && AppSettings.Instance.AudioEnabled);
         Assert.True(host.App.GetComponent<AudioManager>().SFXEnabled);
@@ -106,9 +106,15 @@ public class StartTests
         host.Run("toggle DebugToggle on");
         Assert.Equal("B", host.Saved().abCohort);
         Assert.EndsWith("AB Cohort : B", host.Shown("UI/Debug/DebugPanel/Infos"));
+        // each pick outlives a restart, whichever cohort the new player drew
+        host = TestScene.Restart();
+        Assert.Equal("B", host.Saved().abCohort);
+        host.Run("press DebugCohortsButton");
         host.Run("press A");
+        host.Run("toggle DebugToggle on");
         Assert.EndsWith("AB Cohort : A", host.Shown("UI/Debug/DebugPanel/Infos"));
-        host.Wait(1f / 60f);
+        host = TestScene.Restart();
+        Assert.Equal("A", host.Saved().abCohort);
 
         host.Run("press DebugAltCamButton");
         host.Run("press AltCam_Top");
@@ -176,21 +182,29 @@ public class StartTests
         host.Run("press DebugNextLevelButton");
         Assert.Equal("LEVEL 2", host.Shown("UI/MainMenu/Level"));
         Assert.Equal(1, host.Core.LevelIdx);
+        // each call saves at once: a restart right after keeps it
+        host = TestScene.Restart();
+        Assert.Equal(1, host.App.GetPlayerLevel());
 
+        // twice: the first press's skins panel refresh saves on its own
         host.Run("press DebugNextRankButton");
-        Assert.Equal(1, host.Core.RankIdx);
+        host.Run("press DebugNextRankButton");
+        Assert.Equal(2, host.Core.RankIdx);
+        host = TestScene.Restart();
+        Assert.Equal(2, host.Saved().skinsData.Single(s => s.id == "Glouton").lastRank);
+        Assert.Equal(2, host.Core.RankIdx);
+
         host.Run("press DebugRichButton");
         host.Wait(1f);
         Assert.Equal("100000", host.Shown("UI/Hud/Currency"));
         host = TestScene.Restart();
-        Assert.Equal(1, host.Saved().skinsData.Single(s => s.id == "Glouton").lastRank);
-        Assert.Equal(1, host.Core.RankIdx);
         Assert.Equal(100000, host.App.GetCurrencies());
-        Assert.Equal(1, host.App.GetPlayerLevel());
 
         host.Run("press DebugPoorButton");
         host.Wait(1f);
         Assert.Equal("0", host.Shown("UI/Hud/Currency"));
+        host = TestScene.Restart();
+        Assert.Equal(0, host.App.GetCurrencies());
         host.Run("press DebugResetDataButton");
         Assert.Equal(0, host.Core.RankIdx);
         Assert.Equal(0, host.Core.LevelIdx);
@@ -273,18 +287,19 @@ public class StartTests
         host.Run("menu Core RESET LEVEL");
         Assert.Equal("Fork(Clone)", host.Core.CurrentEater.tongue.GetComponentInChildren<TongueObject>(true)?.name);
 
-        // every obstacle rail of the restarted level runs the forced obstacle's speed (2 against 0.5 and 0.2)
+        // every obstacle rail of the restarted level runs the forced obstacle's speed (1 against 0.5 and 0.2, times 0.8..1.2)
         host.Run("menu Obstacle_Fast TEST");
         Assert.Same(host.Core.GS_STARTED, host.Core.GameStateMachine.CurrentState);
         Assert.Null(host.Core.ForceObstacle);
         var rails = host.Core.CurrentLevel.zones.Where(z => z.obstacleRail != null).Select(z => z.obstacleRail).ToList();
         Assert.Contains(rails, r => r.name == "WallRail");
+        host.Wait(1f / 60f);
         var before = rails.Select(r => r.content.Select(e => e.transform.localPosition.x).ToList()).ToList();
-        host.Wait(0.1f);
+        host.Wait(0.2f);
         for (var i = 0; i < rails.Count; i++)
         {
             var fastest = rails[i].content.Select((e, j) => Mathf.Abs(e.transform.localPosition.x - before[i][j])).Max();
-            Assert.True(fastest > 0.12f, rails[i].name + " moved " + fastest);
+            Assert.True(fastest > 0.14f, rails[i].name + " moved " + fastest);
         }
 
         host.Run("menu Ambiance_Night Try on fire");
