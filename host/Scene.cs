@@ -327,7 +327,7 @@ public class GameHost
         appGo.AddComponent<AppSettings>().Set("savedDataController", saved, "audioManager", audio);
         App = appGo.AddComponent<AppController>();
         Make.Obj("Rating", root).AddComponent<RatingManager>().Set(
-            "androidStoreUrl", "market://details?id=com.torvevik.glouton", "iosStoreUrl", "itms-apps://itunes.apple.com/app/id1234567890");
+            "androidStoreUrl", "market://details?id=com.example.eater", "iosStoreUrl", "itms-apps://itunes.apple.com/app/id1234567890");
         Make.Obj("Facebook", root).AddComponent<FacebookController>();
 
         // ads and the publisher SDK
