@@ -322,7 +322,7 @@ public class MetaTests
         host.Run("press RateButton");
         host.Wait(0.2f);
         Debug.Logged -= logs.Add;
-        Assert.Contains("OpenURL market://details?id=com.torvevik.glouton", logs);
+        Assert.Contains("OpenURL market://details?id=com.example.eater", logs);
         Assert.Null(host.Shown("UI/Rate/Title"));
         Assert.Equal("LEVEL 3", host.Shown("UI/MainMenu/Level"));
 
