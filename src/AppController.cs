@@ -462,8 +462,8 @@ public class AppController : MonoBehaviour
         change.newXp = change.prevXp + xp;
         change.newRankDef = currentRankDef;
         // Carries spare XP over: with xpToNext 100 and 250 XP, rank 0 goes to rank 1 with 150
-        // left, then checks rank 1's threshold. XP equal to the threshold does not rank up.
-        while (change.newXp > currentRankDef.xpToNext)
+        // left, then checks rank 1's threshold. XP equal to the threshold ranks up with 0 left.
+        while (change.newXp >= currentRankDef.xpToNext)
         {
             int nextRankIdx = change.newRankIdx + 1;
             EaterRank nextRankDef = this.metaDef.GetRank(nextRankIdx);

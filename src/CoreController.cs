@@ -92,11 +92,9 @@ public class CoreController : MonoBehaviour
     public int RemainingToEat { get; private set; }
 
     /// <summary>
-    /// Counts zones passed, over zoneCount minus two. A zoneCount of 2 divides by zero and gives
-    /// infinity or NaN, and the first zone and the closing zones make the ratio pass 1 near the
-    /// end.
+    /// Counts zones passed, over the level's zoneCount; 1 once the last zone is passed.
     /// </summary>
-    public float CompletionRatio => (float)currentZoneIdx / (currentLevelDef.zoneCount - 2);
+    public float CompletionRatio => (float)currentZoneIdx / currentLevelDef.zoneCount;
 
    public float FireScore { get; private set; }
 

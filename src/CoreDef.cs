@@ -103,10 +103,10 @@ public class CoreDef : ScriptableObject
 		if (level != null)
 		{
 			// Beyond the covered range levelsEnd is cycled: with total 4 and two end levels, index
-			// 5 gives 1 % 2 = 1 and index 6 gives 0. An empty levelsEnd divides by zero.
+			// 5 gives 0 and index 6 gives 1. An empty levelsEnd divides by zero.
 			if (totalLevelCount < index)
 			{
-				var i = (index - totalLevelCount) % levelsEnd.Count;
+				var i = (index - totalLevelCount - 1) % levelsEnd.Count;
 				return levelsEnd[i];
 			}
 			else return level;

@@ -64,7 +64,7 @@ public class Eatable : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Velocity points toward the parent and scales with distance, because vec is not normalized.
+	/// Velocity points toward the parent at eatableInitSpeed.
 	/// </summary>
 	public void SetupSpawned(CoreDef coreDef, Vector3 spawnPos)
     {
@@ -72,7 +72,7 @@ public class Eatable : MonoBehaviour
 
 		//Facing the eater
 		var vec = transform.parent.position - transform.position;
-		initVelocity = vec * coreDef.eatableInitSpeed;
+		initVelocity = vec.normalized * coreDef.eatableInitSpeed;
 
 		kinematic = false;
 	}

@@ -54,10 +54,9 @@ public class EatableGroup : MonoBehaviour
             {
                 int indexDiff = Mathf.Abs(o.railElem.railIndex - elem.railElem.railIndex);
 
-                // With elemMax set the rail wraps: for elemMax 8, indices 0 and 7 give 7 % 8 = 7,
-                // so wrap only joins them at distance 8 or more.
+                // With elemMax set the rail wraps: for elemMax 8, indices 0 and 7 are neighbours.
                 if (elemMax > 0)
-                    indexDiff = indexDiff % elemMax;
+                    indexDiff = Mathf.Min(indexDiff, elemMax - indexDiff);
 
                 if (indexDiff <= 1)
                 {

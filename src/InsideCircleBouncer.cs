@@ -23,9 +23,8 @@ public class InsideCircleBouncer: MonoBehaviour
             if(squareDistance > squareRadius)
             {
                 var v = eatable.Body.velocity;
-                // This is a mirror reflection only if delta has unit length; delta is not
-                // normalized here.
-                var reversed = v - 2f * Vector3.Dot(delta, v) * delta;
+                // Mirror reflection about the rim's normal.
+                var reversed = v - 2f * Vector3.Dot(delta.normalized, v) * delta.normalized;
                 // The body is put back on the rim so it cannot stay outside and be reflected again
                 // on the next step.
                 eatable.Body.position = transform.position + delta.normalized * radius;

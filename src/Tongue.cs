@@ -123,9 +123,7 @@ public class Tongue: MonoBehaviour
     {
         if(tongueObj != null)
         {
-            // Destroy on the component removes only the TongueObject script; the instantiated
-            // GameObject stays.
-            Destroy(tongueObj);
+            Destroy(tongueObj.gameObject);
         }
 
         if(weaponDef.objectPrefab != null)
@@ -302,8 +300,7 @@ public class Tongue: MonoBehaviour
             if(eatable != null && !eatable.Eaten)
             {
                 var distX = eatable.transform.position.x - transform.position.x;
-                // Caught items outside catchVisualWidth are nudged along X, since the direction in
-                // RollInUpdate is the opposite one.
+                // Caught items outside catchVisualWidth are nudged along X towards the centre.
                 if(Mathf.Abs(distX) > catchVisualWidth)
                 {
                     var dir = Mathf.Sign(distX);
@@ -342,9 +339,8 @@ public class Tongue: MonoBehaviour
                 var distX = eatable.transform.position.x - transform.position.x;
                 if(Mathf.Abs(distX) > catchVisualWidth)
                 {
-                    // This reverses the nudge made by SnapUpdate just above, so the two steps
-                    // cancel out during roll-in.
-                    var dir = -Mathf.Sign(distX);
+                    // Nudged towards the centre, as in SnapUpdate.
+                    var dir = Mathf.Sign(distX);
                     var x = dir * snapSpeedX * Time.deltaTime;
                     eatable.transform.position -= new Vector3(x, 0f, 0f);
                 }

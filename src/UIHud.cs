@@ -45,12 +45,11 @@ public class UIHud : MonoBehaviour
     
     void OnEatCurrency(int score, Transform obj, bool special)
     {
-        // One popup is spawned per unit, so a score of 0 spawns none. Each popup displays the
-        // whole amount.
+        // One popup is spawned per unit, so a score of 0 spawns none. Each popup displays its unit.
         for(var i = 0; i < score; i++)
         {
             var counter = PoolsManager.InstantiatePrefab(poppingCurrencyPrefab, spawnCont);
-            counter.Init(score);
+            counter.Init(1);
             var rt = counter.GetComponent<RectTransform>();
             if (obj != null)
             {

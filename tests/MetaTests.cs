@@ -167,7 +167,11 @@ public class MetaTests
         host.Run("press SkinsCloseButton");
         host.Play();
         Assert.Equal("Fork(Clone)", host.Core.CurrentEater.tongue.GetComponentInChildren<TongueObject>(true)?.name);
-
+        // a tongue set up again drops its weapon's object
+        var tongue = host.Core.CurrentEater.tongue;
+        tongue.Setup(host.Defs.Core.tongueDef, host.Defs.Meta.weapons[0]);
+        host.Wait(1f / 60f);
+        Assert.DoesNotContain(tongue.GetComponentsInChildren<Transform>(true), t => t.name == "Fork(Clone)");
     }
 
     [Fact]
@@ -295,7 +299,7 @@ public class MetaTests
         host.Wait(0.2f);
         Assert.Equal(50, host.App.GetCurrencies());
         Assert.Null(host.Shown("UI/Shop/Title"));
-        Assert.Contains("UI/Hud/SpawnCont/PopCurrency(Clone): +50 coin", host.Screen());
+        Assert.Equal(50, host.Screen().Split('\n').Count(l => l.Contains("UI/Hud/SpawnCont/PopCurrency(Clone): +1 coin")));
         host.Wait(1f);
         Assert.Equal("50", host.Shown("UI/Hud/Currency"));
 

@@ -52,14 +52,20 @@ public class PlayTests
         core.SetLevelIdx(2);
         var incs = new List<(int inc, bool special, int combo)>();
         core.onScore.AddListener((inc, t, special) => incs.Add((inc, special, core.Combo)));
-        var food = Zones(host)[1].eatables.Count(e => e.IsGood());
+        var zoneFood = Zones(host)[1].eatables.ToList();
+        var food = zoneFood.Count(e => e.IsGood());
 
         host.Run("touch 540 900");
         host.Wait(0.3f);
         Assert.Equal(0.4f, Time.timeScale);
         host.Wait(0.5f);
         host.Run("release");
-        host.Wait(2.2f);
+        // caught food beside the tongue is drawn to its centre (catchVisualWidth 0.2) as it rolls in
+        host.Wait(0.05f);
+        var caught = zoneFood.Where(e => e.Catched && !e.Eaten).ToList();
+        Assert.NotEmpty(caught);
+        Assert.All(caught, e => Assert.InRange(e.transform.position.x - core.CurrentEater.tongue.transform.position.x, -0.2f, 0.2f));
+        host.Wait(2.15f);
         Assert.Equal(1f, Time.timeScale);
 
         // the food of the next zone is eaten, scored 3 x eatScore each, the combo counting each bite
@@ -218,9 +224,10 @@ public class PlayTests
         Assert.Equal(expected.eaterPos.position, core.CurrentEater.transform.position);
         Assert.Equal(score, core.Score);
 
-        // dying again: no second continue
+        // dying again: no second continue, and the level is not complete
         Die(host);
         Assert.Equal("GAME OVER", host.Shown("UI/GameOver/Title"));
+        Assert.InRange(int.Parse(host.Shown("UI/GameOver/Completion").TrimEnd('%')), 1, 99);
         Assert.Null(host.Shown("UI/GameOver/ContinueButton/ContinueTimer"));
         host.Run("press GameOverQuitButton");
         host.Wait(0.5f);
@@ -309,6 +316,32 @@ public class PlayTests
     }
 
     [Fact]
+    public void SecondLevel_BowlFoodFliesAtItsSpeedAndBouncesBack_RingTouchCatchesAcrossItsSeam()
+    {
+        var host = TestScene.Start();
+        host.Run("toggle DebugToggle on");
+        host.Run("press DebugNextLevelButton");
+        host.Run("toggle DebugToggle off");
+        host.Run("press PlayButton");
+        // spawned food flies to the bowl zone's origin at eatableInitSpeed
+        var bowl = Zones(host).First(z => z.name == "Zone_Bowl(Clone)");
+        Assert.All(bowl.eatables, e => Assert.Equal(host.Defs.Core.eatableInitSpeed, e.Body.velocity.magnitude, 3));
+        // food leaving the bowl's circle comes back at its speed
+        var bouncer = bowl.GetComponentInChildren<InsideCircleBouncer>();
+        var food = bowl.eatables[0];
+        food.Body.position = bouncer.transform.position + new Vector3(1.6f, 0f, 0f);
+        food.Body.velocity = new Vector3(2f, 0f, 0f);
+        host.Wait(1f / 60f);
+        Assert.Equal(-2f, food.Body.velocity.x, 3);
+        // the ring's two ends are neighbours: with its middle gone, a touch on one end catches the other
+        var ring = Zones(host).First(z => z.name == "Zone_Ring(Clone)").goodRails[0];
+        foreach (var e in ring.content.Where(e => e.railElem.railIndex is > 2 and < 9).ToList())
+            e.Destroy();
+        var first = ring.content.First(e => e.railElem.railIndex == 0);
+        Assert.Equal(new[] { 0, 1, 2, 9, 10, 11 }, ring.GetSubGroupOf(first).Select(e => e.railElem.railIndex).OrderBy(i => i));
+    }
+
+    [Fact]
     public void GetLevel_MapsLevelCountBlocksThenCyclesLevelsEnd()
     {
         var core = TestScene.Start().Defs.Core;
@@ -325,7 +358,7 @@ public class PlayTests
             Assert.Contains(core.GetLevel(i), ends);
             Assert.Same(core.GetLevel(i), core.GetLevel(i + ends.Count));
         }
-        Assert.Equal(ends.ToHashSet(), Enumerable.Range(5, ends.Count).Select(core.GetLevel).ToHashSet());
+        Assert.Equal(ends, Enumerable.Range(5, ends.Count).Select(core.GetLevel));
     }
 
     [Fact]
@@ -333,15 +366,16 @@ public class PlayTests
     {
         var app = TestScene.Start().App;
         var ranks = app.metaDef.eaterRanks;
-        app.AddXp(ranks[0].xpToNext + ranks[1].xpToNext + 20);
+        // XP equal to a rank's threshold ranks up with nothing left
+        app.AddXp(ranks[0].xpToNext + ranks[1].xpToNext);
         var change = app.pendingRankChange;
-        Assert.Equal((0, 0, 2, 20), (change.prevRankIdx, change.prevXp, change.newRankIdx, change.newXp));
+        Assert.Equal((0, 0, 2, 0), (change.prevRankIdx, change.prevXp, change.newRankIdx, change.newXp));
         Assert.Equal(0, app.GetCurrentRankIdx());
         app.ApplyRankChange();
-        Assert.Equal((2, 20), (app.GetCurrentRankIdx(), app.GetCurrentSkinData().totalXp));
+        Assert.Equal((2, 0), (app.GetCurrentRankIdx(), app.GetCurrentSkinData().totalXp));
         // at the last rank the XP keeps growing
         app.AddXp(ranks[2].xpToNext * 3);
-        Assert.Equal((2, 20 + ranks[2].xpToNext * 3), (app.pendingRankChange.newRankIdx, app.pendingRankChange.newXp));
+        Assert.Equal((2, ranks[2].xpToNext * 3), (app.pendingRankChange.newRankIdx, app.pendingRankChange.newXp));
         Assert.False(app.pendingRankChange.RankUp());
     }
 
