@@ -27,6 +27,7 @@ public class GameHost
         "  move X Y            move the finger\n" +
         "  release             lift the finger\n" +
         "  press NAME          click the button NAME (or the button labelled NAME)\n" +
+        "  press NAME N        click the N-th shown button NAME, counted from 1 in screen's order\n" +
         "  toggle NAME on|off  set the toggle NAME\n" +
         "  type NAME TEXT      type TEXT into the input field NAME, then end the edit\n" +
         "  menu NAME LABEL     run the context menu item LABEL of the object or asset NAME\n" +
@@ -161,6 +162,16 @@ public class GameHost
 
     string Press(string name)
     {
+        var words = name.Split(' ');
+        if (words.Length > 1 && int.TryParse(words[^1], out var n))
+        {
+            var shown = ShownObjects(UiRoot.transform)
+                .Where(go => go.name == string.Join(" ", words, 0, words.Length - 1) && go.GetComponent<Button>() != null).ToList();
+            if (n < 1 || n > shown.Count)
+                return "no button " + name;
+            shown[n - 1].GetComponent<Button>().onClick.Invoke();
+            return "";
+        }
         var button = Find<Button>(name) ?? FindLabelledButton(name);
         if (button == null)
             return "no button " + name;
@@ -248,6 +259,18 @@ public class GameHost
             lines.Add(path + ": " + Mathf.RoundToInt(image.fillAmount * 100f) + "%");
         foreach (Transform child in t)
             Print(child, path + "/" + child.name, lines);
+    }
+
+    /// <summary>t and the objects under it that the screen shows, in the order it prints them.</summary>
+    static IEnumerable<GameObject> ShownObjects(Transform t)
+    {
+        var group = t.GetComponent<CanvasGroup>();
+        if (!t.gameObject.activeInHierarchy || (group != null && group.alpha <= 0f))
+            yield break;
+        yield return t.gameObject;
+        foreach (Transform child in t)
+            foreach (var go in ShownObjects(child))
+                yield return go;
     }
 
     //---------------------------------------------------------------------------------------------

@@ -38,13 +38,6 @@ public class MetaTests
         }
     }
 
-    /// <summary>Clicks the index-th slot of a skins sub-panel, as the player taps it.</summary>
-    static void PressSlot<TSlot>(GameHost host, string panel, int index) where TSlot : UISkinSlotBase
-    {
-        host.Find(panel).GetComponentsInChildren<TSlot>()[index].GetComponent<Button>().onClick.Invoke();
-        host.Wait(0.1f);
-    }
-
     const string Charac = "UI/Skins/CharacPanel/", Weapon = "UI/Skins/WeaponPanel/", Colors = "UI/Skins/ColorPanel/",
         Rank = "UI/Finish/EaterRank/";
 
@@ -135,7 +128,8 @@ public class MetaTests
         host.Wait(0.2f);
         Assert.Equal(2, host.Find("WeaponPanel").GetComponentsInChildren<UIWeaponSlot>().Length);
         Assert.Equal("EQUIPPED", host.Shown(Weapon + "SelectedTick"));
-        PressSlot<UIWeaponSlot>(host, "WeaponPanel", 1);
+        host.Run("press WeaponSlot(Clone) 2");
+        host.Wait(0.1f);
         Assert.Equal("250", host.Shown(Weapon + "WeaponPurchaseButton/Cost"));
         Assert.Null(host.Shown(Weapon + "SelectedTick"));
 
@@ -157,10 +151,12 @@ public class MetaTests
         Assert.Single(purchased);
 
         // the first weapon applied, then the bought one again
-        PressSlot<UIWeaponSlot>(host, "WeaponPanel", 0);
+        host.Run("press WeaponSlot(Clone) 1");
+        host.Wait(0.1f);
         host.Run("press WeaponApplyButton");
         Assert.Equal(host.Defs.Meta.weapons[0], host.App.GetCurrentWeapon());
-        PressSlot<UIWeaponSlot>(host, "WeaponPanel", 1);
+        host.Run("press WeaponSlot(Clone) 2");
+        host.Wait(0.1f);
         host.Run("press WeaponApplyButton");
         Assert.Equal(99750, host.App.GetCurrencies());
 
@@ -184,7 +180,8 @@ public class MetaTests
         var slots = host.Find("ColorPanel").GetComponentsInChildren<UIColorSlot>();
         Assert.Equal(host.App.GetCurrentSkin().ranks, slots.Select(s => s.skinDef));
 
-        PressSlot<UIColorSlot>(host, "ColorPanel", 2);
+        host.Run("press ColorSlot(Clone) 3");
+        host.Wait(0.1f);
         Assert.Equal("RANK 1/3", host.Shown(Colors + "RankGauge/RankTxt"));
         Assert.Equal("33%", host.Shown(Colors + "RankGauge/Gauge"));
         Assert.Null(host.Shown(Colors + "SelectedTick"));
@@ -193,10 +190,12 @@ public class MetaTests
         Assert.Equal(0, host.App.GetCurrentSkinForcedRankIdx());
 
         host.Run("press DebugNextRankButton");
-        PressSlot<UIColorSlot>(host, "ColorPanel", 2);
+        host.Run("press ColorSlot(Clone) 3");
+        host.Wait(0.1f);
         Assert.Equal("RANK 2/3", host.Shown(Colors + "RankGauge/RankTxt"));
         Assert.Equal("67%", host.Shown(Colors + "RankGauge/Gauge"));
-        PressSlot<UIColorSlot>(host, "ColorPanel", 1);
+        host.Run("press ColorSlot(Clone) 2");
+        host.Wait(0.1f);
         Assert.Null(host.Shown(Colors + "RankGauge/RankTxt"));
         Assert.True(host.Find("ColorApplyButton").activeInHierarchy);
         host.Run("press ColorApplyButton");
@@ -205,7 +204,8 @@ public class MetaTests
         Assert.Contains("\"lastRank\":1,\"forcedRank\":1", PlayerPrefs.GetString("SavedData"));
 
         // a lower reached rank applies too; the real rank stays
-        PressSlot<UIColorSlot>(host, "ColorPanel", 0);
+        host.Run("press ColorSlot(Clone) 1");
+        host.Wait(0.1f);
         host.Run("press ColorApplyButton");
         Assert.Equal(0, host.App.GetCurrentSkinForcedRankIdx());
         Assert.Equal(1, host.App.GetCurrentRankIdx());
