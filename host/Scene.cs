@@ -251,9 +251,6 @@ public class GameHost
         var tmp = go.GetComponent<TMP_Text>();
         if (tmp != null && tmp.enabled)
             lines.Add(path + ": " + tmp.text.Replace("\n", " / "));
-        var text = go.GetComponent<Text>();
-        if (text != null && text.enabled)
-            lines.Add(path + ": " + text.text.Replace("\n", " / "));
         var image = go.GetComponent<Image>();
         if (image != null && image.enabled && gauges.Contains(image))
             lines.Add(path + ": " + Mathf.RoundToInt(image.fillAmount * 100f) + "%");
@@ -430,6 +427,7 @@ public class GameHost
         var canvasGroup = UiRoot.AddComponent<CanvasGroup>();
         UiRoot.AddComponent<UIMenusController>();
         var uiRoot = UiRoot.AddComponent<UIRootController>();
+        Make.Obj("EventSystem", root).AddComponent<UnityEngine.EventSystems.EventSystem>();
 
         // pop-ups (prefabs)
         var popScore = Counter(holder, "PopScore", "+{0}");

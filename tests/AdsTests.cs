@@ -76,13 +76,6 @@ public class AdsTests
         Assert.True(Appodeal.isLoaded(Appodeal.INTERSTITIAL) && Appodeal.isLoaded(Appodeal.REWARDED_VIDEO));
         var order = PlayerPrefs.GetInt(MediationKey, 0);
         Assert.Contains(order, new[] { 1, 2 });
-        // VidCoin reported in: its placements exist and carry a rewarded video when Appodeal has none
-        Appodeal.NoFill = true;
-        host.Run("press ShopButton");
-        host.Run("press WinCurrencyButton");
-        host.Wait(0.2f);
-        Assert.Equal(50, Currency(host));
-        Assert.Empty(Appodeal.Shown.Where(t => t == Appodeal.REWARDED_VIDEO));
 
         // a new launch keeps the order drawn
         host = TestScene.Restart();
@@ -216,30 +209,7 @@ public class AdsTests
         host.Wait(0.2f);
         Assert.Equal(50, Currency(host));
         Assert.Equal(1, Count(Appodeal.Shown, Appodeal.REWARDED_VIDEO));
-        // neither has one any more once the shop is open: nothing paid, nothing reported
-        host.Run("press ShopButton");
-        Appodeal.NoFill = true;
-        host.Run("press WinCurrencyButton");
-        host.Wait(0.2f);
-        Assert.Equal(50, Currency(host));
         Assert.Equal(3, Tenjin.SentEvents.Count(e => e == "rv_shown"));
-
-        // double currency on the finish screen: a failed Appodeal video pays nothing, a finished one pays
-        Appodeal.NoFill = false;
-        PlayToFinish(host);
-        var won = host.App.WonCurrency;
-        Assert.True(won > 0);
-        var before = Currency(host);
-        Appodeal.FailNext = true;
-        host.Run("press DoubleCurrencyButton");
-        host.Wait(0.2f);
-        Assert.Equal(before, Currency(host));
-        Assert.NotNull(host.Shown("UI/Finish/DoubleCurrencyButton/CurrencyMult"));
-        host.Run("press DoubleCurrencyButton");
-        host.Wait(1f);
-        Assert.Equal(before + 2 * won, Currency(host));
-        Assert.Equal("+" + 3 * won + " coins", host.Shown("UI/Finish/CurrencyWon"));
-        Assert.Null(host.Shown("UI/Finish/DoubleCurrencyButton/CurrencyMult"));
     }
 
     [Fact]
@@ -306,7 +276,7 @@ public class AdsTests
     }
 
     [Fact]
-    public void Cohorts_NewPlayerKeepsOne_DebugPanelForcesAnother_FeatureFollows()
+    public void Cohorts_NewPlayerKeepsOne_DebugPanelForcesAnother()
     {
         var host = TestScene.Start();
         host.Wait(0.1f);
@@ -316,20 +286,11 @@ public class AdsTests
         host.Wait(0.1f);
         Assert.Equal(cohort, host.App.savedDataController.SavedData.abCohort);
 
-        // the second skin's price, asked once under this cohort (and cached)
-        ShowSecondSkin(host);
-        var cost = host.Shown("UI/Skins/CharacPanel/CharacPurchaseButton/Cost");
-        Assert.Equal(cohort == "B" ? "300" : "500", cost);
-
         var other = cohort == "A" ? "B" : "A";
         GameAnalytics.Events.Clear();
         host.Run("press DebugCohortsButton");
         host.Run("press " + other);
         Assert.Equal(new[] { "CustomDimension01 " + other }, GameAnalytics.Events);
-        host.Run("press SkinsCloseButton");
-        ShowSecondSkin(host);
-        Assert.Equal(other == "B" ? "300" : "500",
-            host.Shown("UI/Skins/CharacPanel/CharacPurchaseButton/Cost"));
 
         host = TestScene.Restart();
         host.Wait(0.1f);

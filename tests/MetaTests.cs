@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AppodealAds.Unity.Api;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>

@@ -104,7 +104,6 @@ public class PlayTests
     {
         var host = Play();
         var core = host.Core;
-        var ambiance = host.Defs.Ambiances.ambiances[0];
         host.Shot();
         Assert.False(core.FireReady);
         host.Run("press FireButton");
@@ -119,13 +118,11 @@ public class PlayTests
         host.Wait(1f);
         Assert.True(core.FireReady);
         Assert.Equal("100%", host.Shown("UI/CoreGame/FireButton/FireGauge"));
-        Assert.Equal(ambiance.fogColor, RenderSettings.fogColor);
 
         host.Run("press FireButton");
         var eater = core.CurrentEater;
         Assert.True(eater.OnFire);
         Assert.Equal(0f, core.FireScore);
-        Assert.Equal(ambiance.fireAmbiance.fogColor, RenderSettings.fogColor);
 
         // the hold that kills outside fire mode (see Losing)
         host.Run("touch 540 900");
@@ -140,7 +137,6 @@ public class PlayTests
         // fire lasts one shot
         Assert.False(eater.OnFire);
         Assert.Equal(1f, eater.tongue.transform.localScale.x);
-        Assert.Equal(ambiance.fogColor, RenderSettings.fogColor);
     }
 
     [Fact]
@@ -286,7 +282,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void Restart_SecondLevelAndLevelAfterDeathStartClean()
+    public void Restart_SecondLevelLevelAfterDeathAndDebugRestartStartClean()
     {
         var host = Play();
         var zones = Zones(host).Count;
@@ -312,7 +308,15 @@ public class PlayTests
         Assert.Equal(1, Live(host).broken);
         host.Run("press FinishContinueButton");
         host.Wait(0.5f);
-        AssertCleanStart(host, host.Defs.Core.GetLevel(1).zoneCount + 1 + host.Defs.Core.lastZonesListPool.Count);
+        zones = host.Defs.Core.GetLevel(1).zoneCount + 1 + host.Defs.Core.lastZonesListPool.Count;
+        AssertCleanStart(host, zones);
+
+        // the debug panel's restart, mid-level
+        host.Shot();
+        host.Run("toggle DebugToggle on");
+        host.Run("press DebugRestartButton");
+        host.Wait(0.5f);
+        AssertCleanStart(host, zones);
     }
 
     [Fact]

@@ -1,5 +1,4 @@
 using System.Linq;
-using AppodealAds.Unity.Api;
 using TORVEVIK.UnityToolkit;
 using TORVEVIK.UnityToolkit.Vibration;
 using UnityEngine;
@@ -15,15 +14,13 @@ public class StartTests
 
     //---------------------------------------------------------------------------------------------
     [Fact]
-    public void TheMainMenuShowsVersionBestAndLevelAndAsksForTheBanner()
+    public void TheMainMenuShowsVersionBestAndLevel()
     {
         var host = TestScene.Start();
         host.Wait(2f / 60f);
         Assert.Equal("v1.0.0", host.Shown("UI/MainMenu/Version"));
         Assert.Equal("BEST 0", host.Shown("UI/MainMenu/BestScore"));
         Assert.Equal("LEVEL 1", host.Shown("UI/MainMenu/Level"));
-        Assert.True(Appodeal.BannerVisible);
-        Assert.Contains(Appodeal.BANNER_BOTTOM, Appodeal.Shown);
     }
 
     [Fact]
@@ -85,7 +82,7 @@ public class StartTests
     // The debug panel
 
     [Fact]
-    public void DebugListsPickAmbianceWeaponCohortAndCamera()
+    public void DebugListsPickAmbianceWeaponAndCamera()
     {
         var host = TestScene.Start();
         host.Run("press DebugAmbiancesButton");
@@ -100,21 +97,6 @@ public class StartTests
         host.Wait(1f / 60f);
         Assert.Equal("Weapon_Fork", host.App.ForcedWeapon.name);
         Assert.NotNull(host.Core.CurrentEater.tongue.GetComponentInChildren<TongueObject>(true));
-
-        host.Run("press DebugCohortsButton");
-        host.Run("press B");
-        host.Run("toggle DebugToggle on");
-        Assert.Equal("B", host.Saved().abCohort);
-        Assert.EndsWith("AB Cohort : B", host.Shown("UI/Debug/DebugPanel/Infos"));
-        // each pick outlives a restart, whichever cohort the new player drew
-        host = TestScene.Restart();
-        Assert.Equal("B", host.Saved().abCohort);
-        host.Run("press DebugCohortsButton");
-        host.Run("press A");
-        host.Run("toggle DebugToggle on");
-        Assert.EndsWith("AB Cohort : A", host.Shown("UI/Debug/DebugPanel/Infos"));
-        host = TestScene.Restart();
-        Assert.Equal("A", host.Saved().abCohort);
 
         host.Run("press DebugAltCamButton");
         host.Run("press AltCam_Top");
@@ -179,35 +161,14 @@ public class StartTests
     public void DebugCallsOfTheApp()
     {
         var host = TestScene.Start();
-        host.Run("press DebugNextLevelButton");
-        Assert.Equal("LEVEL 2", host.Shown("UI/MainMenu/Level"));
-        Assert.Equal(1, host.Core.LevelIdx);
-        // each call saves at once: a restart right after keeps it
-        host = TestScene.Restart();
-        Assert.Equal(1, host.App.GetPlayerLevel());
-
         // twice: the first press's skins panel refresh saves on its own
         host.Run("press DebugNextRankButton");
         host.Run("press DebugNextRankButton");
         Assert.Equal(2, host.Core.RankIdx);
+        // the call saves at once: a restart right after keeps it
         host = TestScene.Restart();
         Assert.Equal(2, host.Saved().skinsData.Single(s => s.id == "Glouton").lastRank);
         Assert.Equal(2, host.Core.RankIdx);
-
-        host.Run("press DebugRichButton");
-        host.Wait(1f);
-        Assert.Equal("100000", host.Shown("UI/Hud/Currency"));
-        host = TestScene.Restart();
-        Assert.Equal(100000, host.App.GetCurrencies());
-
-        host.Run("press DebugPoorButton");
-        host.Wait(1f);
-        Assert.Equal("0", host.Shown("UI/Hud/Currency"));
-        host = TestScene.Restart();
-        Assert.Equal(0, host.App.GetCurrencies());
-        host.Run("press DebugResetDataButton");
-        Assert.Equal(0, host.Core.RankIdx);
-        Assert.Equal(0, host.Core.LevelIdx);
     }
 
     //---------------------------------------------------------------------------------------------

@@ -32,6 +32,7 @@ public static class TestScene
         ClearStatics(typeof(Appodeal));
         ClearStatics(typeof(VidCoinAndroid));
         ClearStatics(typeof(Tenjin));
+        ClearStatics(typeof(Facebook.Unity.FB));
         Appodeal.Shown.Clear();
         Tenjin.SentEvents.Clear();
         GameAnalytics.Events.Clear();

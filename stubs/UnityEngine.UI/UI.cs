@@ -34,17 +34,6 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Text : Graphic
-    {
-        [SerializeField] private string m_Text = "";
-
-        public string text
-        {
-            get { return m_Text; }
-            set { m_Text = value; }
-        }
-    }
-
     public class Selectable : MonoBehaviour { }
 
     public class Button : Selectable
@@ -57,7 +46,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get { return m_OnClick; }
-            set { m_OnClick = value; }
         }
     }
 
@@ -105,7 +93,6 @@ namespace UnityEngine.UI
         public SubmitEvent onEndEdit
         {
             get { return m_OnEndEdit; }
-            set { m_OnEndEdit = value; }
         }
     }
 }

@@ -44,7 +44,6 @@ namespace UnityEngine
         public float this[int i]
         {
             get { return i == 0 ? x : i == 1 ? y : z; }
-            set { if (i == 0) x = value; else if (i == 1) y = value; else z = value; }
         }
 
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
@@ -132,7 +131,6 @@ namespace UnityEngine
                 }
                 return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
             }
-            set { this = Euler(value); }
         }
 
         private static float Wrap(float a)
@@ -141,8 +139,6 @@ namespace UnityEngine
             if (a < 0f) a += 360f;
             return a >= 359.9999f ? 0f : a;
         }
-
-        public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
@@ -246,11 +242,6 @@ namespace UnityEngine
         }
 
         public static Color operator *(Color a, float d) { return new Color(a.r * d, a.g * d, a.b * d, a.a * d); }
-        public static bool operator ==(Color a, Color b)
-        {
-            return Math.Abs(a.r - b.r) < 1e-5f && Math.Abs(a.g - b.g) < 1e-5f && Math.Abs(a.b - b.b) < 1e-5f && Math.Abs(a.a - b.a) < 1e-5f;
-        }
-        public static bool operator !=(Color a, Color b) { return !(a == b); }
         public override bool Equals(object o) { return o is Color c && r == c.r && g == c.g && b == c.b && a == c.a; }
         public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
 
@@ -400,9 +391,6 @@ namespace UnityEngine
 
         /// <summary>min and max both included.</summary>
         public static float Range(float min, float max) { return min + (max - min) * (float)rng.NextDouble(); }
-
-        /// <summary>max excluded (returns min when max &lt;= min).</summary>
-        public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
 
         public static Vector2 insideUnitCircle
         {

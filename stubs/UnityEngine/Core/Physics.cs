@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2 }
+    public enum ForceMode { Impulse = 1, VelocityChange = 2 }
     public enum RigidbodyInterpolation { Interpolate = 1 }
     public enum CollisionDetectionMode { ContinuousDynamic = 2 }
 
@@ -19,8 +19,8 @@ namespace UnityEngine
             m_Direction = direction.normalized;
         }
 
-        public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-        public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+        public Vector3 origin { get { return m_Origin; } }
+        public Vector3 direction { get { return m_Direction; } }
     }
 
     public struct RaycastHit
@@ -74,16 +74,14 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        [SerializeField] private Vector3 m_Center;
         [SerializeField] private float m_Radius = 0.5f;
 
-        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
         public float radius { get { return m_Radius; } set { m_Radius = value; } }
 
         internal override bool Sphere(out Vector3 c, out float r)
         {
             Vector3 s = transform.lossyScale;
-            c = transform.TransformPoint(m_Center);
+            c = transform.position;
             r = m_Radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
             return true;
         }
@@ -115,19 +113,18 @@ namespace UnityEngine
         public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        public void AddForce(Vector3 force, ForceMode mode)
         {
             if (m_IsKinematic) return;
             switch (mode)
             {
-                case ForceMode.Force: m_Velocity += force / m_Mass * Time.fixedDeltaTime; break;
                 case ForceMode.Impulse: m_Velocity += force / m_Mass; break;
                 case ForceMode.VelocityChange: m_Velocity += force; break;
             }
         }
 
         /// <summary>Pushes away from the explosion; a radius of 0 gives the full force at any distance.</summary>
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier, ForceMode mode)
         {
             Vector3 from = explosionPosition - Vector3.up * upwardsModifier;
             Vector3 d = position - from;

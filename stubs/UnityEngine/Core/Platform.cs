@@ -1,4 +1,4 @@
-// Plain stand-in for the game engine's platform services (UnityEngine): Application, Debug, Handheld, PlayerPrefs, LayerMask.
+// Plain stand-in for the game engine's platform services (UnityEngine): Application, Debug, Handheld, PlayerPrefs, JsonUtility, LayerMask.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,7 +26,7 @@ namespace UnityEngine
     /// <summary>Every line goes to standard error; Logged lets tests read them.</summary>
     public static class Debug
     {
-        public static bool isDebugBuild { get; set; } = true;
+        public static bool isDebugBuild { get; } = true;
 
         public static event Action<string> Logged;
 
@@ -116,6 +116,15 @@ namespace UnityEngine
             store = new Store();
             Save();
         }
+    }
+
+    /// <summary>Hands on to System.Text.Json, public fields included; enums are written as numbers, as the engine does.</summary>
+    public static class JsonUtility
+    {
+        private static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
+
+        public static string ToJson(object obj) { return JsonSerializer.Serialize(obj, options); }
+        public static T FromJson<T>(string json) { return JsonSerializer.Deserialize<T>(json, options); }
     }
 
     [Serializable]

@@ -5,7 +5,8 @@ namespace TORVEVIK.UnityToolkit.Pooling
 {
 	/// <summary>
 	/// Hands out copies of prefabs and takes them back. A copy is never reused: a released object is
-	/// destroyed and the next one is a fresh copy, so nothing of a past run comes back with it.
+	/// destroyed and the next one is a fresh copy, so each copy handed out starts as the prefab is,
+	/// whatever was done to the earlier ones.
 	/// </summary>
 	public static class PoolsManager
 	{

@@ -1,5 +1,3 @@
-using System.Text.Json;
-using System.Text.Json.Serialization;
 using UnityEngine;
 
 namespace TORVEVIK.UnityToolkit.Saving
@@ -12,11 +10,6 @@ namespace TORVEVIK.UnityToolkit.Saving
 		where T : class, new()
 	{
 		static readonly string prefsKey = typeof(T).Name;
-		static readonly JsonSerializerOptions jsonOptions = new JsonSerializerOptions
-		{
-			IncludeFields = true,
-			Converters = { new JsonStringEnumConverter() }
-		};
 
 		private T savedData;
 
@@ -32,7 +25,7 @@ namespace TORVEVIK.UnityToolkit.Saving
 
 		public void SaveData()
 		{
-			PlayerPrefs.SetString(prefsKey, JsonSerializer.Serialize(SavedData, jsonOptions));
+			PlayerPrefs.SetString(prefsKey, JsonUtility.ToJson(SavedData));
 		}
 
 		/// <summary>
@@ -54,7 +47,7 @@ namespace TORVEVIK.UnityToolkit.Saving
 		void Load()
 		{
 			savedData = PlayerPrefs.HasKey(prefsKey)
-				? JsonSerializer.Deserialize<T>(PlayerPrefs.GetString(prefsKey), jsonOptions)
+				? JsonUtility.FromJson<T>(PlayerPrefs.GetString(prefsKey))
 				: CreateInitialData();
 		}
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace TORVEVIK.UnityToolkit
 {
@@ -13,12 +14,12 @@ namespace TORVEVIK.UnityToolkit
 		}
 
 		/// <summary>
-		/// Whether UI under screenPos takes the touch. The UI here has no pointer raycasts: buttons
-		/// are pressed directly, never through a screen touch, so a touch always reaches the game.
+		/// Whether the pointer, at screenPos, is over UI: a touch on a button or another UI element
+		/// goes to that UI and does not reach the game.
 		/// </summary>
 		public static bool IsInputBlocked(Vector3 screenPos)
 		{
-			return false;
+			return EventSystem.current != null && EventSystem.current.IsPointerOverGameObject();
 		}
 	}
 }

@@ -34,7 +34,8 @@ namespace TORVEVIK.UnityToolkit.Vibration
 			if (!Enabled) return;
 
 			var elapsed = Time.unscaledTime - lastVibrationTime;
-			// A negative elapsed time means the clock has started over (a new run of the engine).
+			// Skipped only within MinDelay after the last vibration; a last time ahead of the clock (a
+			// negative elapsed time) does not hold the next one back.
 			if (elapsed >= 0 && elapsed < MinDelay) return;
 
 			lastVibrationTime = Time.unscaledTime;
