@@ -165,8 +165,9 @@ public class GameHost
         var words = name.Split(' ');
         if (words.Length > 1 && int.TryParse(words[^1], out var n))
         {
+            var buttonName = string.Join(" ", words, 0, words.Length - 1);
             var shown = ShownObjects(UiRoot.transform)
-                .Where(go => go.name == string.Join(" ", words, 0, words.Length - 1) && go.GetComponent<Button>() != null).ToList();
+                .Where(go => go.name == buttonName && go.GetComponent<Button>() != null).ToList();
             if (n < 1 || n > shown.Count)
                 return "no button " + name;
             shown[n - 1].GetComponent<Button>().onClick.Invoke();
@@ -242,12 +243,9 @@ public class GameHost
 
     void Print(Transform t, string path, List<string> lines)
     {
+        if (!Shows(t))
+            return;
         var go = t.gameObject;
-        if (!go.activeInHierarchy)
-            return;
-        var group = go.GetComponent<CanvasGroup>();
-        if (group != null && group.alpha <= 0f)
-            return;
         var tmp = go.GetComponent<TMP_Text>();
         if (tmp != null && tmp.enabled)
             lines.Add(path + ": " + tmp.text.Replace("\n", " / "));
@@ -258,11 +256,17 @@ public class GameHost
             Print(child, path + "/" + child.name, lines);
     }
 
+    /// <summary>Whether the screen shows t: active, and not under a fully transparent canvas group.</summary>
+    static bool Shows(Transform t)
+    {
+        var group = t.GetComponent<CanvasGroup>();
+        return t.gameObject.activeInHierarchy && (group == null || group.alpha > 0f);
+    }
+
     /// <summary>t and the objects under it that the screen shows, in the order it prints them.</summary>
     static IEnumerable<GameObject> ShownObjects(Transform t)
     {
-        var group = t.GetComponent<CanvasGroup>();
-        if (!t.gameObject.activeInHierarchy || (group != null && group.alpha <= 0f))
+        if (!Shows(t))
             yield break;
         yield return t.gameObject;
         foreach (Transform child in t)
