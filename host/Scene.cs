@@ -530,7 +530,7 @@ public class GameHost
         Label(s, "Title", "SKINS");
         var charac = SkinsPanel<UICharacPanel, UICharacSlot>(s, "Charac");
         var weapons = SkinsPanel<UIWeaponsPanel, UIWeaponSlot>(s, "Weapon");
-        var colors = SkinsPanel<UIColorPanel, UIColorSlot>(s, "Color");
+        var colors = SkinsPanel<UIColorPanel, UIColorSlot>(s, "Color", false);
         var gaugeCont = Ui("RankGauge", colors.transform);
         colors.Set("gaugeCont", gaugeCont, "gauge", Gauge(gaugeCont.transform, "Gauge").GetComponent<UIIncrementableGauge>(),
             "rankTxt", Label(gaugeCont.transform, "RankTxt", "").gameObject.AddComponent<TextWrapper>(), "rankFormat", "RANK {0}/{1}");
@@ -728,18 +728,19 @@ public class GameHost
         return rank;
     }
 
-    /// <summary>A skins sub-panel: its slot list, apply and purchase buttons (wired by the panel) and tick.</summary>
-    TPanel SkinsPanel<TPanel, TSlot>(Transform parent, string name) where TPanel : UISkinsSubPanelBase where TSlot : UISkinSlotBase
+    /// <summary>A skins sub-panel: its slot list, apply and purchase buttons (wired by the panel) and tick;
+    /// a panel whose slots are never bought (colours, unlocked by rank) has no purchase button.</summary>
+    TPanel SkinsPanel<TPanel, TSlot>(Transform parent, string name, bool buyable = true) where TPanel : UISkinsSubPanelBase where TSlot : UISkinSlotBase
     {
         var go = Ui(name + "Panel", parent);
         var t = go.transform;
-        var purchase = Btn(t, name + "PurchaseButton", null);
+        var purchase = buyable ? Btn(t, name + "PurchaseButton", null) : null;
         var notif = Ui(name + "Notif", parent);
         notif.AddComponent<Image>();
         return go.AddComponent<TPanel>().Set("slotPrefab", SlotPrefab<TSlot>(name + "Slot"), "cont", Ui("Slots", t).transform,
             "applyButton", Btn(t, name + "ApplyButton", null), "purchaseButton", purchase,
-            "purchaseButtonAnim", purchase.gameObject.AddComponent<Animator>(),
-            "purchaseCost", Counter(purchase.transform, "Cost", "{0}"),
+            "purchaseButtonAnim", purchase ? purchase.gameObject.AddComponent<Animator>() : null,
+            "purchaseCost", purchase ? Counter(purchase.transform, "Cost", "{0}") : null,
             "selectedTick", Label(t, "SelectedTick", "EQUIPPED").gameObject,
             "buttonNotif", notif, "buttonAnim", null, "addRandomSlot", false, "addEmptySlots", 1);
     }

@@ -183,6 +183,7 @@ public class MetaTests
         host.Wait(0.1f);
         Assert.Equal("RANK 1/3", host.Shown(Colors + "RankGauge/RankTxt"));
         Assert.Equal("33%", host.Shown(Colors + "RankGauge/Gauge"));
+        Assert.Null(host.Shown(Colors + "ColorPurchaseButton/Cost"));
         Assert.Null(host.Shown(Colors + "SelectedTick"));
         Assert.False(host.Find("ColorApplyButton").activeSelf);
         host.Run("press ColorApplyButton");
