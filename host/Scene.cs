@@ -163,17 +163,15 @@ public class GameHost
     string Press(string name)
     {
         var words = name.Split(' ');
+        Button button;
         if (words.Length > 1 && int.TryParse(words[^1], out var n))
         {
             var buttonName = string.Join(" ", words, 0, words.Length - 1);
-            var shown = ShownObjects(UiRoot.transform)
-                .Where(go => go.name == buttonName && go.GetComponent<Button>() != null).ToList();
-            if (n < 1 || n > shown.Count)
-                return "no button " + name;
-            shown[n - 1].GetComponent<Button>().onClick.Invoke();
-            return "";
+            button = ShownObjects(UiRoot.transform).Where(go => go.name == buttonName)
+                .Select(go => go.GetComponent<Button>()).Where(b => b != null).ElementAtOrDefault(n - 1);
         }
-        var button = Find<Button>(name) ?? FindLabelledButton(name);
+        else
+            button = Find<Button>(name) ?? FindLabelledButton(name);
         if (button == null)
             return "no button " + name;
         button.onClick.Invoke();
