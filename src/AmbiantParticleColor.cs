@@ -16,6 +16,11 @@ public class AmbiantParticleColor : MonoBehaviour
         onAmbianceChange();
     }
 
+    private void OnDestroy()
+    {
+        UniqueInstance<AmbianceController>.Instance.OnAmbianceChange.RemoveListener(onAmbianceChange);
+    }
+
     private void onAmbianceChange()
     {
         if (part != null)

@@ -562,11 +562,11 @@ public class AppController : MonoBehaviour
         wonCurrencyDoubled = false;
     }
 
-    // Currency is added at the end of the level to show an animation. If the user quits during the animation, ApplyPendingCurrency
-    // is called from EndController.QuitClicked(). This function makes sure double clicks on the quit button are not double registered.
+    // Currency is saved as it is eaten; WonCurrency only shows the run's total at the end of the level. If the user quits
+    // during the animation, ApplyPendingCurrency is called from EndController.QuitClicked(): it only clears the total, so the
+    // currency is not paid twice and double clicks on the quit button are not double registered.
     public void ApplyPendingCurrency()
     {
-        WinCurrencies(WonCurrency);
         WonCurrency = 0;
     }
 

@@ -74,6 +74,10 @@ public class BulletTimeFx : MonoBehaviour
             yield return new WaitForEndOfFrame();
             duration += Time.unscaledDeltaTime;
         }
+
+        // The loop ends before t reaches 1 unless the duration is a whole number of frames.
+        currentSpeed = targetSpeed;
+        UpdateSystemsSpeed();
     }
 
     private void UpdateSystemsSpeed()

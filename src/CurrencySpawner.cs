@@ -33,6 +33,8 @@ public class CurrencySpawner : MonoBehaviour
 
     private IEnumerator SpawnRoutine(CoreDef def, int count, Action<Eatable> onSpawn)
     {
+        // Taken before the first wait, so a later Spawn does not change this routine's delay.
+        var delay = spawnDelay;
         yield return new WaitForSeconds(initDelay);
         
         for (int i = 0; i < count; i++)
@@ -70,7 +72,7 @@ public class CurrencySpawner : MonoBehaviour
             // The caller adds eat delays and listeners to each item after physics is set up.
             onSpawn.Invoke(eatable);
             
-            yield return new WaitForSeconds(spawnDelay);
+            yield return new WaitForSeconds(delay);
         }
     }
 }

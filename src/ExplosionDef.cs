@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using TORVEVIK.UnityToolkit;
 
@@ -12,11 +13,12 @@ public class ExplosionDef : ScriptableObject
 
 	/// <summary>
 	/// Pushes every rigidbody in the radius, and parts whose collider sits on a child of the body
-	/// are found through their parent.
+	/// are found through their parent. A body with several colliders is pushed once.
 	/// </summary>
 	public void ExplodeAt(Vector3 explosionPos, Transform parent)
     {
 		var colliders = Physics.OverlapSphere(explosionPos, explosionRadius);
+		var pushed = new HashSet<Rigidbody>();
 
 		foreach(var collider in colliders)
         {
@@ -24,7 +26,7 @@ public class ExplosionDef : ScriptableObject
 			if (body == null)
 				body = collider.GetComponentInParent<Rigidbody>();
 
-			if(body != null)
+			if(body != null && pushed.Add(body))
             {
 				// With falloff off, a zero upwards radius gives the full force whatever the
 				// distance.

@@ -39,14 +39,12 @@ public class Mover: MonoBehaviour, PooledObjectListener, IZoneListener
         if(!moving){ return; }
 
         var currentTime = Time.time - startTime;
-        // The quarter-period offset starts the oscillation midway, so on a symmetric curve the
-        // object begins at the center. The offset is pingPongDuration / 4 in curve units, so it is
-        // a quarter only when pingPongDuration is 1.
-        var curveTime = Mathf.PingPong((currentTime / pingPongDuration) + pingPongDuration / 4f, 1f);
+        // The quarter offset in curve units starts the oscillation midway, so on a symmetric curve
+        // the object begins at the center, whatever pingPongDuration is.
+        var curveTime = Mathf.PingPong((currentTime / pingPongDuration) + 0.25f, 1f);
         var pos = Vector3.Lerp(p1, p2, curve.Evaluate(curveTime));
-        // This writes localPosition, while p1 and p2 are world positions taken in OnReset. The two
-        // agree only when the parent has no offset.
-        transform.localPosition = pos;
+        // p1 and p2 are world positions taken in OnReset.
+        transform.position = pos;
     }
 
     //----------------------------------------------------------------------------------------------------------------
@@ -60,6 +58,8 @@ public class Mover: MonoBehaviour, PooledObjectListener, IZoneListener
         // The start is captured from the current world position, so this must run once the object
         // sits at its resting place.
         moving = true;
+        // Stop may have disabled the component on the object's last use.
+        enabled = true;
         startTime = Time.time;
         center = transform.position;
         p1 = transform.position - delta * direction;

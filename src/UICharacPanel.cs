@@ -45,8 +45,8 @@ public class UICharacPanel : UISkinsSubPanel<Eater, UICharacSlot>
     protected override void OnApplySkin(Eater skin)
     {
         var data = app.GetSkinData(skin);
-        // Applying a locked skin does nothing.
-        if (data.unlocked)
+        // Applying a locked skin does nothing; a free skin counts as unlocked, as its slot shows it.
+        if (data.unlocked || skin.GetPurchaseCost() == 0)
         {
             app.SetCurrentSkin(skin);
         }

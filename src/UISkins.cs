@@ -62,7 +62,7 @@ public class UISkins : UIMenu
     {
         base.OnSetup();
 
-        // Any rank change rebuilds every slot.
+        // Any rank change rebuilds every slot and keeps the selected skin.
         appController.onRankChange.AddListener(OnRankChange);
         appController.onForcedRankChange.AddListener(OnRankChange);
         appController.onWeaponChanged.AddListener(SetActiveWeapon);
@@ -137,7 +137,10 @@ public class UISkins : UIMenu
 
     private void OnRankChange(int arg0)
     {
+        var selectedSkin = currentSkinSlot ? currentSkinSlot.skinDef : null;
         Refresh();
+        // The rebuilt slots replace the selected one, so the same skin is selected on its new slot.
+        SelectNewSkinSlot(slots.Find(s => s.skinDef == selectedSkin));
     }
 
     public void Close()

@@ -46,7 +46,8 @@ public class UIWeaponsPanel : UISkinsSubPanel<WeaponDef, UIWeaponSlot>
     protected override void OnApplySkin(WeaponDef skin)
     {
         WeaponsSavedData wData = app.GetWeaponSavedData(skin);
-        if (wData.unlocked)
+        // A free weapon counts as unlocked, as its slot shows it.
+        if (wData.unlocked || skin.purchaseCost == 0)
         {
             app.SetCurrentWeapon(skin);
         }

@@ -52,6 +52,16 @@ public class MetaTests
         host.Run("press SkinsButton");
         host.Wait(0.5f);
         Assert.Equal("EQUIPPED", host.Shown(Charac + "SelectedTick"));
+
+        // a free skin applies without being bought
+        gourmet.Set("purchaseCost", 0L);
+        DragCarousel(host);
+        host.Run("press CharacApplyButton");
+        Assert.Equal(gourmet, host.App.GetCurrentSkin());
+        gourmet.Set("purchaseCost", 500L);
+        DragCarousel(host, 40, 540);
+        host.Run("press CharacApplyButton");
+
         DragCarousel(host);
         Assert.Equal("500", host.Shown(Charac + "CharacPurchaseButton/Cost"));
         Assert.Null(host.Shown(Charac + "SelectedTick"));
@@ -127,6 +137,18 @@ public class MetaTests
         host.Wait(0.2f);
         Assert.Equal(2, host.Find("WeaponPanel").GetComponentsInChildren<UIWeaponSlot>().Length);
         Assert.Equal("EQUIPPED", host.Shown(Weapon + "SelectedTick"));
+
+        // a free weapon applies without being bought
+        fork.purchaseCost = 0;
+        host.Run("press WeaponSlot(Clone) 2");
+        host.Wait(0.1f);
+        host.Run("press WeaponApplyButton");
+        Assert.Equal(fork, host.App.GetCurrentWeapon());
+        fork.purchaseCost = 250;
+        host.Run("press WeaponSlot(Clone) 1");
+        host.Wait(0.1f);
+        host.Run("press WeaponApplyButton");
+
         host.Run("press WeaponSlot(Clone) 2");
         host.Wait(0.1f);
         Assert.Equal("250", host.Shown(Weapon + "WeaponPurchaseButton/Cost"));

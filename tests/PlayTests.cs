@@ -343,6 +343,12 @@ public class PlayTests
             e.Destroy();
         var first = ring.content.First(e => e.railElem.railIndex == 0);
         Assert.Equal(new[] { 0, 1, 2, 9, 10, 11 }, ring.GetSubGroupOf(first).Select(e => e.railElem.railIndex).OrderBy(i => i));
+        // a mover under a placed parent swings around its own place
+        var mover = Make.Obj("Swinging", Make.Obj("Placed", null, 3f, 0f, 20f).transform).AddComponent<Mover>().Set(
+            "delta", new Vector3(0.75f, 0f, 0f), "curve", AnimationCurve.Linear(0f, 0f, 1f, 1f), "pingPongDuration", 1f, "direction", 1f);
+        host.Wait(0.5f);
+        Assert.Equal(20f, mover.transform.position.z, 3);
+        Assert.InRange(mover.transform.position.x, 2.25f, 3.75f);
     }
 
     [Fact]

@@ -291,9 +291,10 @@ public class StartTests
         var at = new Vector3(0f, -50f, 0f);
         var near = Body("Near", at + new Vector3(1f, 0f, 0f));
         var far = Body("Far", at + new Vector3(10f, 0f, 0f));
-        // a body whose collider sits on a child
+        // a body whose two colliders sit on children, pushed once
         var parent = Body("Parent", at + new Vector3(0f, 0f, 2f), false);
         Make.Obj("Part", parent.transform).AddComponent<SphereCollider>().radius = 0.5f;
+        Make.Obj("Part2", parent.transform).AddComponent<SphereCollider>().radius = 0.5f;
         host.Wait(1f / 60f);
 
         var def = ScriptableObject.CreateInstance<ExplosionDef>().Set("explosionRadius", 3f, "explosionForce", 10f,

@@ -22,6 +22,11 @@ namespace UnityEngine.Events
             calls.Add(call);
         }
 
+        protected void RemoveCall(Delegate call)
+        {
+            calls.Remove(call);
+        }
+
         protected Delegate[] Calls()
         {
             return calls.ToArray();
@@ -32,6 +37,8 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
+
+        public void RemoveListener(UnityAction call) { RemoveCall(call); }
 
         public void Invoke()
         {
