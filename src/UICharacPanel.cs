@@ -44,9 +44,8 @@ public class UICharacPanel : UISkinsSubPanel<Eater, UICharacSlot>
 
     protected override void OnApplySkin(Eater skin)
     {
-        var data = app.GetSkinData(skin);
-        // Applying a locked skin does nothing; a free skin counts as unlocked, as its slot shows it.
-        if (data.unlocked || skin.GetPurchaseCost() == 0)
+        // Applying a locked skin does nothing; the selected slot's rule counts a free skin as unlocked.
+        if (CurrentSelection.IsUnlocked())
         {
             app.SetCurrentSkin(skin);
         }

@@ -45,9 +45,8 @@ public class UIWeaponsPanel : UISkinsSubPanel<WeaponDef, UIWeaponSlot>
 
     protected override void OnApplySkin(WeaponDef skin)
     {
-        WeaponsSavedData wData = app.GetWeaponSavedData(skin);
-        // A free weapon counts as unlocked, as its slot shows it.
-        if (wData.unlocked || skin.purchaseCost == 0)
+        // The selected slot's rule: a free weapon counts as unlocked.
+        if (CurrentSelection.IsUnlocked())
         {
             app.SetCurrentWeapon(skin);
         }
