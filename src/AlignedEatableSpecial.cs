@@ -41,10 +41,8 @@ public class AlignedEatableSpecial : MonoBehaviour
     /// </summary>
     public bool IsAligned(Eater eater)
     {
-        var isAlign = Mathf.Abs(transform.position.x - eater.tongue.transform.position.x) <= maxXDelta &&
-                      Mathf.Abs(transform.position.y - eater.tongue.transform.position.y) <= maxYDelta;
-
-        return isAlign;
+        return Mathf.Abs(transform.position.x - eater.tongue.transform.position.x) <= maxXDelta &&
+               Mathf.Abs(transform.position.y - eater.tongue.transform.position.y) <= maxYDelta;
     }
 
     public void SetAlignedVisual(bool aligned)

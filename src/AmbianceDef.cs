@@ -39,8 +39,7 @@ public class AmbianceDef : ScriptableObject
     /// </summary>
     public SpecialColorDef GetSpecialColor(string id)
     {
-        var r = specialColors.Find(c => c.id == id);
-        return r;
+        return specialColors.Find(c => c.id == id);
     }
 }
 

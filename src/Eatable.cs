@@ -71,8 +71,8 @@ public class Eatable : MonoBehaviour
 		transform.position = spawnPos;
 
 		//Facing the eater
-		var vec = transform.parent.position - transform.position;
-		initVelocity = vec.normalized * coreDef.eatableInitSpeed;
+		var toParent = transform.parent.position - transform.position;
+		initVelocity = toParent.normalized * coreDef.eatableInitSpeed;
 
 		kinematic = false;
 	}

@@ -12,17 +12,17 @@ public class EatableGroup : MonoBehaviour
 
     [SerializeField] public int elemMax = -1;
 
-	protected virtual void AddObject(Eatable o)
+	protected virtual void AddObject(Eatable eatable)
 	{
-		content.Add(o);
-		o.OnCatched.AddListener(() => Remove(o));
-		o.OnDestroy.AddListener(() => Remove(o));
-		o.group = this;
+		content.Add(eatable);
+		eatable.OnCatched.AddListener(() => Remove(eatable));
+		eatable.OnDestroy.AddListener(() => Remove(eatable));
+		eatable.group = this;
 	}
 
-	protected virtual void Remove(Eatable o)
+	protected virtual void Remove(Eatable eatable)
 	{
-		content.Remove(o);
+		content.Remove(eatable);
 	}
 
 	/// <summary>
@@ -49,10 +49,10 @@ public class EatableGroup : MonoBehaviour
 
         for (int i = 0; i < all.Count; i++)
         {
-            var o = all[i];
-            if (o.railElem != null && o != elem)
+            var other = all[i];
+            if (other.railElem != null && other != elem)
             {
-                int indexDiff = Mathf.Abs(o.railElem.railIndex - elem.railElem.railIndex);
+                int indexDiff = Mathf.Abs(other.railElem.railIndex - elem.railElem.railIndex);
 
                 // With elemMax set the rail wraps: for elemMax 8, indices 0 and 7 are neighbours.
                 if (elemMax > 0)
@@ -60,8 +60,8 @@ public class EatableGroup : MonoBehaviour
 
                 if (indexDiff <= 1)
                 {
-                    adjacents.Add(o);
-                    result.Add(o);
+                    adjacents.Add(other);
+                    result.Add(other);
                 }
             }
 		}

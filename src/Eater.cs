@@ -117,11 +117,11 @@ public class Eater : MonoBehaviour
     void SetState(int index)
     {
         // Growing snaps to the new minScale at once, while shrinking eases over scaleDownDuration.
-        var enter = index > CurrentStateIndex;
+        var growing = index > CurrentStateIndex;
         CurrentStateIndex = index;
         currentState = coreDef.eaterStates[index];
 
-        if (enter)
+        if (growing)
         {
             visualObj.localScale = new Vector3(currentState.minScale, currentState.minScale, currentState.minScale);
             FX.TryPlayInstance(stateUpFx, transform, transform.parent);
@@ -275,7 +275,7 @@ public class Eater : MonoBehaviour
 			    onStateUp.Invoke();
             }
 		}
-		float pcent = Mathf.Clamp01((float)currentScore / (float)currentState.scoreToNext);
+		float pcent = Mathf.Clamp01((float)currentScore / currentState.scoreToNext);
 		float scale = Mathf.Lerp(currentState.minScale, currentState.maxScale, pcent);
 		visualObj.localScale = new Vector3(scale, scale, scale);
     }

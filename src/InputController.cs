@@ -37,9 +37,9 @@ public class InputController: MonoBehaviour
                 // Both axes are divided by the same width-based length, so a drag of
                 // maxDirDistScreenRatioWidth times the screen width reads as 1. For example, 0.25
                 // on a 1080 px screen maps a 270 px drag to 1.
-                float f = maxDirDistScreenRatioWidth * Screen.width;
-                delta.x /= f;
-                delta.y /= f;
+                float maxDirDist = maxDirDistScreenRatioWidth * Screen.width;
+                delta.x /= maxDirDist;
+                delta.y /= maxDirDist;
                 core.InputMove(delta);
             }
         }
