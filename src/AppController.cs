@@ -102,7 +102,7 @@ public class AppController : MonoBehaviour
         }
     }
 
-    private void OnEatCurrency(int count, Transform arg1, bool special)
+    private void OnEatCurrency(int count, Transform eatenTransform, bool special)
     {
         // The currency is saved at once, and also added to WonCurrency so the end screen can show
         // and double the run's total.
@@ -224,8 +224,7 @@ public class AppController : MonoBehaviour
 
     public int GetCurrentSkinForcedRankIdx()
     {
-        int forcedRank = GetCurrentSkinData().forcedRank;
-        return forcedRank;
+        return GetCurrentSkinData().forcedRank;
     }
 
     public Eater.Rank GetCurrentSkinForcedRank()
@@ -296,7 +295,7 @@ public class AppController : MonoBehaviour
 
     public void SetCurrentSkin(Eater skin)
     {
-        SkinData skinData = GetSkinData(skin);
+        GetSkinData(skin);
         // The current skin is stored by asset name, so renaming a skin asset loses the selection
         // and triggers the default fallback.
         savedDataController.SavedData.currentSkin = skin.name;
@@ -374,7 +373,7 @@ public class AppController : MonoBehaviour
 
     public void SetCurrentWeapon(WeaponDef weapon)
     {
-        WeaponsSavedData weaponSaveData = GetWeaponSavedData(weapon);
+        GetWeaponSavedData(weapon);
         savedDataController.SavedData.currentWeapon = weapon.name;
         savedDataController.SaveData();
         coreGame.SetWeapon(weapon);
@@ -427,8 +426,7 @@ public class AppController : MonoBehaviour
     public EaterRank GetCurrentRankDef()
     {
         SkinData skinData = GetCurrentSkinData();
-        EaterRank currentRankDef = this.metaDef.GetRank(skinData.lastRank);
-        return currentRankDef;
+        return this.metaDef.GetRank(skinData.lastRank);
     }
 
     /// <summary>

@@ -19,7 +19,7 @@ public class UICharacPanel : UISkinsSubPanel<Eater, UICharacSlot>
         base.Setup(app);
 
         // Both events refresh the slots so lock and equipped marks follow purchases and changes.
-        app.onSkinPurchased.AddListener(w => { Refresh(); });
+        app.onSkinPurchased.AddListener(skin => { Refresh(); });
         app.onSkinChanged.AddListener(() => { Refresh(); });
     }
 

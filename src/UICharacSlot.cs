@@ -30,8 +30,7 @@ public class UICharacSlot : UISkinSlot<Eater>
 
     public override bool IsUnlocked()
     {
-        var currency = true;
         // A free skin counts as unlocked whatever its saved data says.
-        return skinDef.GetPurchaseCost() == 0 || app.GetSkinData(skinDef).unlocked == currency;
+        return skinDef.GetPurchaseCost() == 0 || app.GetSkinData(skinDef).unlocked;
     }
 }

@@ -24,7 +24,7 @@ public class UIColorPanel : UISkinsSubPanel<Eater.Rank, UIColorSlot>
     {
         base.Setup(app);
 
-        app.onSkinPurchased.AddListener(w => { Refresh(); });
+        app.onSkinPurchased.AddListener(skin => { Refresh(); });
         // A skin change replaces the whole rank list, so this one refreshes fully.
         app.onSkinChanged.AddListener(() => { Refresh(full: true); });
         app.onForcedRankChange.AddListener(r => { Refresh();});

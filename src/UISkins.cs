@@ -135,7 +135,7 @@ public class UISkins : UIMenu
         SnapCurrentSkin();
     }
 
-    private void OnRankChange(int arg0)
+    private void OnRankChange(int rankIdx)
     {
         var selectedSkin = currentSkinSlot ? currentSkinSlot.skinDef : null;
         Refresh();
@@ -152,19 +152,19 @@ public class UISkins : UIMenu
 
     private SkinSlot CreateSkinSlot(Eater eater, float currentX)
     {
-        var s = Instantiate(slotPrefab, skinsContainer);
-        s.name = eater.name;
-        s.transform.parent = skinsContainer;
-        s.transform.localPosition = new Vector3(currentX, 0f, 0f);
+        var slot = Instantiate(slotPrefab, skinsContainer);
+        slot.name = eater.name;
+        slot.transform.parent = skinsContainer;
+        slot.transform.localPosition = new Vector3(currentX, 0f, 0f);
 
-        s.SetWeapon(appController.GetCurrentWeapon());
+        slot.SetWeapon(appController.GetCurrentWeapon());
 
         // The saved forced rank sets the shown colour while lastRank sets the rank itself.
         var currentSkinRank = appController.GetSkinData(eater).forcedRank;
-        CreateSkinInSlot(s, eater, currentSkinRank);
+        CreateSkinInSlot(slot, eater, currentSkinRank);
 
-        slots.Add(s);
-        return s;
+        slots.Add(slot);
+        return slot;
     }
 
     private void CreateSkinInSlot(SkinSlot slot, Eater eater, int visualRankIdx)
@@ -220,7 +220,7 @@ public class UISkins : UIMenu
 
     private void UpdateCurrentSkin()
     {
-        SkinSlot outCenter = null;
+        SkinSlot centeredSlot = null;
 
         // A slot is centred when container X plus slot X is near zero. Spacing 2, container at
         // -3.2, slot at 4: distance 0.8 is under 1, so it is centred and scaled 60% of the way to
@@ -235,7 +235,7 @@ public class UISkins : UIMenu
 
             if (dist < centerThreshold)
             {
-                outCenter = slot;
+                centeredSlot = slot;
             }
 
             slot.transform.localScale = Vector3.Lerp(Vector3.one, selectedScale, 1f - Mathf.Clamp01(dist / skinsXDelta));
@@ -246,10 +246,10 @@ public class UISkins : UIMenu
         if (currentSkinSlot != null)
         {
             var previousSkin = currentSkinSlot.skinDef;
-            if (snapRoutine == null && SelectNewSkinSlot(outCenter) && currentSkinSlot.skinDef != previousSkin)
+            if (snapRoutine == null && SelectNewSkinSlot(centeredSlot) && currentSkinSlot.skinDef != previousSkin)
             {
                 OpenPanel(characPanel);
-                characPanel.SelectSkin(outCenter.skinDef);
+                characPanel.SelectSkin(centeredSlot.skinDef);
             }
         }
     }
@@ -282,9 +282,7 @@ public class UISkins : UIMenu
 
     private void UpdateSelection()
     {
-        var skinData = appController.GetSkinData(currentSkinSlot.skinDef);
-        var lastRankIdx = skinData.lastRank;
-        var unlocked = skinData.unlocked;
+        appController.GetSkinData(currentSkinSlot.skinDef);
         selectedRank.InitForSkinSelection(currentSkinSlot.skinDef);
     }
 

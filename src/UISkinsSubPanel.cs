@@ -93,10 +93,10 @@ public abstract class UISkinsSubPanel<SkinDefType, SlotType> : UISkinsSubPanelBa
 
     private void CreateSlot(SkinDefType skinDef)
     {
-        SlotType slotType = PoolsManager.InstantiatePrefab(slotPrefab, cont);
-        slotType.gameObject.SetActive(true);
-        slotType.Setup(app, skinDef, OnSlotClick);
-        slots.Add(slotType);
+        SlotType slot = PoolsManager.InstantiatePrefab(slotPrefab, cont);
+        slot.gameObject.SetActive(true);
+        slot.Setup(app, skinDef, OnSlotClick);
+        slots.Add(slot);
     }
 
     /// <summary>
@@ -110,14 +110,14 @@ public abstract class UISkinsSubPanel<SkinDefType, SlotType> : UISkinsSubPanelBa
             InitSlots();
         }
         
-        int notifCount = 0;
+        int unlockedCount = 0;
         int count = 0;
         foreach (SlotType slot in slots)
         {
-            bool hasNewSkin = slot.Refresh();
-            if (hasNewSkin)
+            bool unlocked = slot.Refresh();
+            if (unlocked)
             {
-                notifCount++;
+                unlockedCount++;
             }
             if (slot.selected)
             {

@@ -30,7 +30,6 @@ public class UIWeaponSlot : UISkinSlot<WeaponDef>
     /// </summary>
     public override bool IsUnlocked()
     {
-        bool unlocked = true;
-        return skinDef.purchaseCost == 0 || app.GetWeaponSavedData(skinDef).unlocked == unlocked;
+        return skinDef.purchaseCost == 0 || app.GetWeaponSavedData(skinDef).unlocked;
     }
 }
