@@ -161,8 +161,8 @@ public class UICoreGame : UIMenu
         }
 
         UIIncrementableCounter popping = PopPrefab(poppingScorePrefab, score, obj, true);
-        Animator a = popping.GetComponent<Animator>();
-        if (a != null)
+        Animator anim = popping.GetComponent<Animator>();
+        if (anim != null)
         {
             // Both speed bounds scale with the one-based level; for example eatScore 10 at
             // LevelIdx 2 gives a minimum of 30.
@@ -172,7 +172,7 @@ public class UICoreGame : UIMenu
             // InverseLerp clamps, so scores outside the range keep the animation at the min or max
             // speed.
             float scoreT = Mathf.InverseLerp(minScoreLvl, maxScoreLvl, score);
-            a.speed = Mathf.Lerp(minScoreSpeed, maxScoreSpeed, scoreT);
+            anim.speed = Mathf.Lerp(minScoreSpeed, maxScoreSpeed, scoreT);
         }
     }
 
@@ -246,12 +246,12 @@ public class UICoreGame : UIMenu
     {
     }
 
-    void OnPerfectZones(int score, int idx)
+    void OnPerfectZones(int score, int count)
     {
-        SpawnPerfectZone(idx, score);
+        SpawnPerfectZone(count, score);
     }
 
-    void SpawnPerfectZone(int idx, int score)
+    void SpawnPerfectZone(int count, int score)
     {
         RectTransform obj = PoolsManager.InstantiatePrefab(poppingPerfectZone, spawnCont);
 
@@ -262,7 +262,7 @@ public class UICoreGame : UIMenu
             // "Lbl" and "Score".
             if (l.gameObject.name == "Lbl")
             {
-                l.Init(idx);
+                l.Init(count);
             }
             else if (l.gameObject.name == "Score")
             {
@@ -273,12 +273,12 @@ public class UICoreGame : UIMenu
         obj.gameObject.SetActive(true);
     }
 
-    void OnNearMiss(int score, int idx)
+    void OnNearMiss(int score, int count)
     {
-        SpwnNearMiss(idx, score);
+        SpwnNearMiss(count, score);
     }
 
-    void SpwnNearMiss(int idx, int score)
+    void SpwnNearMiss(int count, int score)
     {
         RectTransform obj = PoolsManager.InstantiatePrefab(poppingNearMiss, spawnCont);
 
@@ -287,7 +287,7 @@ public class UICoreGame : UIMenu
         {
             if (l.gameObject.name == "Lbl")
             {
-                l.Init(idx);
+                l.Init(count);
             }
             else if (l.gameObject.name == "Score")
             {
@@ -298,7 +298,7 @@ public class UICoreGame : UIMenu
         obj.gameObject.SetActive(true);
     }
 
-    void OnPerfectFinish(int score, int idx)
+    void OnPerfectFinish(int score, int count)
     {
         RectTransform obj = PoolsManager.InstantiatePrefab(poppingPerfectFinish, spawnCont);
 
@@ -307,7 +307,7 @@ public class UICoreGame : UIMenu
         {
             if (l.gameObject.name == "Lbl")
             {
-                l.Init(idx);
+                l.Init(count);
             }
             else if (l.gameObject.name == "Score")
             {

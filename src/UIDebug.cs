@@ -168,11 +168,11 @@ public class UIDebug : MonoBehaviour
                      );
     }
 
-    void onEditBgColor(string arg0)
+    void onEditBgColor(string hexColor)
     {
         Color c;
         // Text that fails to parse leaves the background unchanged.
-        if (ColorUtility.TryParseHtmlString(arg0, out c))
+        if (ColorUtility.TryParseHtmlString(hexColor, out c))
         {
             camera.backgroundColor = c;
         }

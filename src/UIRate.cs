@@ -55,8 +55,7 @@ public class UIRate : UIMenu {
     }
 
     public void AskRating() {
-        var isPlaying = false;
-        if (!isPlaying) Show();
+        Show();
     }
 
     private void NotifyCallback(bool rated)

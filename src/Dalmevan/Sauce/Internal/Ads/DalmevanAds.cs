@@ -60,7 +60,7 @@ namespace Dalmevan.Sauce.Internal.Ads
       
       AppodealAds.Unity.Api.Appodeal.setSmartBanners(false);
 
-      int adType = 135;
+      int adType = AppodealAds.Unity.Api.Appodeal.INTERSTITIAL | AppodealAds.Unity.Api.Appodeal.BANNER | AppodealAds.Unity.Api.Appodeal.REWARDED_VIDEO;
       AppodealAds.Unity.Api.Appodeal.initialize(appKey, adType, consent);
       
       if (Debug.isDebugBuild)
