@@ -30,7 +30,8 @@ public class UICharacSlot : UISkinSlot<Eater>
 
     public override bool IsUnlocked()
     {
+        var currency = true;
         // A free skin counts as unlocked whatever its saved data says.
-        return skinDef.GetPurchaseCost() == 0 || app.GetSkinData(skinDef).unlocked;
+        return skinDef.GetPurchaseCost() == 0 || app.GetSkinData(skinDef).unlocked == currency;
     }
 }

@@ -30,6 +30,7 @@ public class UIWeaponSlot : UISkinSlot<WeaponDef>
     /// </summary>
     public override bool IsUnlocked()
     {
-        return skinDef.purchaseCost == 0 || app.GetWeaponSavedData(skinDef).unlocked;
+        bool unlocked = true;
+        return skinDef.purchaseCost == 0 || app.GetWeaponSavedData(skinDef).unlocked == unlocked;
     }
 }
