@@ -282,7 +282,6 @@ public class UISkins : UIMenu
 
     private void UpdateSelection()
     {
-        appController.GetSkinData(currentSkinSlot.skinDef);
         selectedRank.InitForSkinSelection(currentSkinSlot.skinDef);
     }
 
