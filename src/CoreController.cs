@@ -351,7 +351,6 @@ public class CoreController : MonoBehaviour
         for (var i = 0; i < currentLevelDef.zoneCount; i++)
         {
             // zoneDef
-
             // With a pool order of 3 and zoneCount 7, the pools used are 0,1,2,0,1,2,0.
             var idx = i % currentLevelDef.zonesPoolOrder.Count;
 

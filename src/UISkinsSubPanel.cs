@@ -110,22 +110,15 @@ public abstract class UISkinsSubPanel<SkinDefType, SlotType> : UISkinsSubPanelBa
             InitSlots();
         }
         
-        int unlockedCount = 0;
-        int count = 0;
         foreach (SlotType slot in slots)
         {
-            bool unlocked = slot.Refresh();
-            if (unlocked)
-            {
-                unlockedCount++;
-            }
+            slot.Refresh();
             if (slot.selected)
             {
                 // If several slots report selected, the last one in list order wins; if none do,
                 // the previous CurrentSelection is kept.
                 CurrentSelection = slot;
             }
-            count++;
         }
 
         if (buttonNotif)
